@@ -1,0 +1,16 @@
+namespace QuavoRo.DTO
+{
+    /// <summary>
+    /// Home widget showing one image; Width and Height give its size and shape.
+    /// </summary>
+    public class ImageWidgetDTO
+    {
+        public int Width { get; set; }
+
+        public int Height { get; set; }
+
+        public string ImageUrl { get; set; }
+
+        public WidgetLinkDTO WidgetLink { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace QuavoRo.DTO
+{
+    /// <summary>
+    /// Tells which value list a FilterDTO uses.
+    /// </summary>
+    public enum ProductFilterType:int
+    {
+        Price = 1,
+        Brand = 2,
+        Size = 3,
+        Color = 4
+    }
+}

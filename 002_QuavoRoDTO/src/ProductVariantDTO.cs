@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace QuavoRo.DTO
+{
+	/// <summary>
+	/// One variant of a product; StockQuantity counts only when StockEnabled is true.
+	/// </summary>
+	public class ProductVariantDTO
+	{
+		public string ID { get; set; }
+
+		public string ProductID { get; set; }
+
+		public decimal Price { get; set; }
+
+		public decimal? OldPrice { get; set; }
+
+		public string Sku { get; set; }
+
+		public string Barcode { get; set; }
+
+		public bool StockEnabled { get; set; }
+
+		public int StockQuantity { get; set; }
+
+		public List<ProductVariantOptionDTO> Options { get; set; }
+	}
+}

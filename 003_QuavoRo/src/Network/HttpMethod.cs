@@ -1,0 +1,10 @@
+namespace QuavoRo.Network
+{
+    public enum HttpMethod
+    {
+        /// <summary>
+        /// Request methods the REST client supports.
+        /// </summary>
+        GET, POST
+    }
+}

@@ -1,0 +1,52 @@
+using Android.App;
+using QuavoRo.UI.Dialogs;
+
+namespace QuavoRo.UI.Dialogs
+{
+    public class WaitingDialog : IWaitingDialog
+    {
+        private string _text;
+        private ProgressDialog _progressDialog;
+
+        public WaitingDialog() : this(string.Empty)
+        {
+        }
+
+        public WaitingDialog(string text)
+        {
+            _text = text;
+        }
+
+        public void Show(object parentView)
+        {
+            // parentView must be an Android Context, usually the Activity; any other object throws
+            // InvalidCastException.
+            _progressDialog = new ProgressDialog((Android.Content.Context)parentView);
+            _progressDialog.Indeterminate = true;
+            // The user cannot dismiss it, so only Hide closes it.
+            _progressDialog.SetCancelable(false);
+            _progressDialog.SetMessage(_text);
+            _progressDialog.Show();
+        }
+
+        public void Show(object parentView, string text)
+        {
+            // The text is kept for later Show(parentView) calls.
+            _text = text;
+            _progressDialog = new ProgressDialog((Android.Content.Context)parentView);
+            _progressDialog.Indeterminate = true;
+            _progressDialog.SetCancelable(false);
+            _progressDialog.SetMessage(_text);
+            _progressDialog.Show();
+        }
+
+        public void Hide()
+        {
+            // Hide before Show, or called twice, does nothing.
+            if (_progressDialog != null && _progressDialog.IsShowing)
+            {
+                _progressDialog.Dismiss();
+            }
+        }
+    }
+}
