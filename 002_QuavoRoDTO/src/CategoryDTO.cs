@@ -10,5 +10,9 @@ namespace QuavoRo.DTO
 		public string Name { get; set; }
 
 		public bool HasChild { get; set; }
+
+		public string Icon { get; set; }
+
+		public CategoryImageDTO Image { get; set; }
 	}
 }

@@ -6,6 +6,7 @@ namespace QuavoRo.DTO
 	/// </summary>
 	public enum ErrorCode : int
 	{
+		None = 0,
 		Generic = 1,
 		InvalidEmail = 3,
         InvalidMobilNumber = 4,

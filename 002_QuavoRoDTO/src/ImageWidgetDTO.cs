@@ -12,5 +12,9 @@ namespace QuavoRo.DTO
         public string ImageUrl { get; set; }
 
         public WidgetLinkDTO WidgetLink { get; set; }
+
+        public int Padding { get; set; }
+
+        public int CornerRadius { get; set; }
     }
 }

@@ -36,5 +36,9 @@ namespace QuavoRo.DTO
 		public List<ProductListDTO> CrossSellProducts { get; set; }
 
 		public ProductReviewSummaryDTO ReviewSummary { get; set; }
+
+		public BrandDTO Brand { get; set; }
+
+		public StockSettingDTO StockSetting { get; set; }
 	}
 }

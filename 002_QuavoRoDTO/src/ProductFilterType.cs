@@ -8,6 +8,8 @@ namespace QuavoRo.DTO
         Price = 1,
         Brand = 2,
         Size = 3,
-        Color = 4
+        Color = 4,
+        OneChoiceAttribute = 5,
+        MultipleChoiceAttribute = 6
     }
 }

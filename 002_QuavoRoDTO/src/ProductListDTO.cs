@@ -23,5 +23,21 @@ namespace QuavoRo.DTO
 		public List<string> Labels { get; set; }
 
 		public bool IsOutOfStock { get; set; }
+
+		public BrandDTO Brand { get; set; }
+
+		/// <summary>
+		/// The variant that goes to the cart when the product is added from a list.
+		/// </summary>
+		public string ExternalID { get; set; }
+
+		public bool HasVariant { get; set; }
+
+		public StockSettingDTO StockSetting { get; set; }
+
+		/// <summary>
+		/// Number of products the whole search found, not only this page.
+		/// </summary>
+		public int TotalCount { get; set; }
 	}
 }

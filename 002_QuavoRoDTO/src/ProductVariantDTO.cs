@@ -24,5 +24,14 @@ namespace QuavoRo.DTO
 		public int StockQuantity { get; set; }
 
 		public List<ProductVariantOptionDTO> Options { get; set; }
+
+		public List<ProductVariantImageDTO> Images { get; set; }
+
+		public string ExternalUrl { get; set; }
+
+		/// <summary>
+		/// ID of the customer's favourite for this variant; null when it is not a favourite.
+		/// </summary>
+		public string FavouritedProductExternalID { get; set; }
 	}
 }

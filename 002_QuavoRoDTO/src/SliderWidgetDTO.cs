@@ -16,5 +16,20 @@ namespace QuavoRo.DTO
 		public int AutoDelay { get; set; }
 
 		public List<SliderWidgetImageDTO> Images { get; set; }
+
+		public int ImagesWidth { get; set; }
+
+		public int ImagesHeight { get; set; }
+
+		/// <summary>
+		/// How many images show at once, e.g. 1, 1.5 or 2.
+		/// </summary>
+		public decimal VisibleElement { get; set; }
+
+		public int Padding { get; set; }
+
+		public int CornerRadius { get; set; }
+
+		public bool ShowIndicator { get; set; }
 	}
 }

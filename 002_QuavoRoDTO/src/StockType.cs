@@ -7,7 +7,8 @@ namespace QuavoRo.DTO
     {
         Piece = 1,
         kg = 2,
-        gram = 3
+        gram = 3,
+        None = 4
     };
 
 }

@@ -53,6 +53,12 @@ namespace QuavoRo.DTO
 
 		public StoreSettingDTO Settings { get; set; }
 
+		public bool HasFavoritesFeature { get; set; }
+
+		public string TermsAndConditions { get; set; }
+
+		public string PrivacyPolicy { get; set; }
+
 
 	}
 }

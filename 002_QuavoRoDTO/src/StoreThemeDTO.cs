@@ -21,6 +21,10 @@ namespace QuavoRo.DTO
 
 		public string OldPriceColor { get; set; }
 
+		public string BackgroundColor { get; set; }
+
+		public string UnSelectedTabColor { get; set; }
+
 
 	}
 }

@@ -6,6 +6,11 @@ namespace QuavoRo.DTO
 	public enum StoreType : int
 	{
 		Web = 1,
-        Mobile = 2
+        Mobile = 2,
+        Ecommerce = 3,
+        Apparel = 4,
+        Regular = 5,
+        Delivery = 6,
+        NetSuite = 7
 	}
 }

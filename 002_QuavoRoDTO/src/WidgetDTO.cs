@@ -16,5 +16,7 @@ namespace QuavoRo.DTO
 		public CategoryListWidgetDTO CategoryListWidget { get; set; }
 
 		public ProductListWidgetDTO ProductListWidget { get; set; }
+
+		public CategoryIconWidgetDTO CategoryIconWidget { get; set; }
 	}
 }

@@ -8,6 +8,7 @@ namespace QuavoRo.DTO
 		Slider = 1,
 		Image = 2,
 		CategoryList = 3,
-		ProductList = 4
+		ProductList = 4,
+		CategoryIcon = 5
 	}
 }
