@@ -6,7 +6,6 @@ namespace QuavoRo.DTO
 	/// </summary>
 	public enum ErrorCode : int
 	{
-		None = 0,
 		Generic = 1,
 		InvalidEmail = 3,
         InvalidMobilNumber = 4,
