@@ -746,13 +746,13 @@ namespace QuavoRo.Services
                     return Lang.Get(LangKey.ERROR_INVALID_CREDENTIALS);
                 case ErrorCode.InvalidStoreCode:
                     return Lang.Get(LangKey.ERROR_INVALID_STORE_CODE);
-                case ErrorCode.StoreClosed:
+                case ErrorCode.Closed:
                     return Lang.Get(LangKey.ERROR_STORE_CLOSED);
                 case ErrorCode.OutOfStock:
                     return Lang.Get(LangKey.ERROR_OUT_OF_STOCK);
                 case ErrorCode.CreditCardPaymentFailed:
                     return Lang.Get(LangKey.ERROR_CREDIT_CARD_PAYMENT_FAILED);
-                case ErrorCode.InvalidCoupon:
+                case ErrorCode.InvalidCouponCode:
                     return Lang.Get(LangKey.ERROR_INVALID_COUPON);
                 default:
                     return String.Format(Lang.Get(LangKey.ERROR_GENERIC_FORMAT), errorCode);

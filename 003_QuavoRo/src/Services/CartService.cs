@@ -38,7 +38,7 @@ namespace QuavoRo.Services
 		{
 			// Any failed call, missing body or cart error code publishes "0" instead of the last
 			// known count.
-			if (response.ResponseStatus == RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == (int)CartError.None) {
+			if (response.ResponseStatus == RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == 0) {
 				UpdateCartText (response.Data.CartItemCount.ToString ());
 			} else {
 				UpdateCartText (null);

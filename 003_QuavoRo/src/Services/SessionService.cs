@@ -18,6 +18,8 @@ namespace QuavoRo.Services
 		private static readonly string STORE_KEY = "STORE_KEY";
 		private static readonly string LAST_CART_ITEM_COUNT_KEY="LAST_CART_ITEM_COUNT_KEY";
 		private static readonly string REFRESH_HOME_PAGE_WIDGETS_KEY= "IS_REQUIRED_REFRESH_HOME_PAGE";
+		private static readonly string LANGUAGE_ISO_CODE_KEY = "LANGUAGE_ISO_CODE_KEY";
+		private static readonly string HORIZONTAL_PRODUCT_WIDTH_KEY = "HORIZONTAL_PRODUCT_WIDTH_KEY";
 
 		public SessionService (IDataService dataService,IJsonHelper jsonHelper)
 		{
@@ -95,6 +97,28 @@ namespace QuavoRo.Services
 			}
 		}
 
+		public string LanguageISOCode
+		{
+			set{
+				_dataService.PutString (LANGUAGE_ISO_CODE_KEY, value);
+			}
+			get
+			{
+				return _dataService.GetString (LANGUAGE_ISO_CODE_KEY);
+			}
+		}
+
+		public double HorizontalProductWidth
+		{
+			set{
+				_dataService.PutString (HORIZONTAL_PRODUCT_WIDTH_KEY, value.ToString (CultureInfo.InvariantCulture));
+			}
+			get
+			{
+				var str = _dataService.GetString (HORIZONTAL_PRODUCT_WIDTH_KEY);
+				return !string.IsNullOrEmpty (str) ? double.Parse (str, CultureInfo.InvariantCulture) : 0;
+			}
+		}
 
 	}
 }

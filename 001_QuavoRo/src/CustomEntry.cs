@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace QuavoRo
+{
+    /// <summary>
+    /// Entry that the platform draws without its own underline.
+    /// </summary>
+    public class CustomEntry : Entry
+    {
+    }
+}

@@ -1,0 +1,18 @@
+namespace QuavoRo.Helpers
+{
+    /// <summary>
+    /// A point on the earth in degrees.
+    /// </summary>
+    public class Coordinate
+    {
+        public double Latitude { get; private set; }
+
+        public double Longitude { get; private set; }
+
+        public Coordinate(double latitude, double longitude)
+        {
+            Latitude = latitude;
+            Longitude = longitude;
+        }
+    }
+}
