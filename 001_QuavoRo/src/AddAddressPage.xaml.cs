@@ -78,11 +78,11 @@ namespace QuavoRo {
         }
 
         public void OnStateProvinceTapped(object sender, EventArgs e) {
-            HandleStateProvinceTapped();
+            CountryTap();
         }
 
         public void OnCityTownTabbed(object sender, EventArgs e) {
-            HandleCityTownTapped();
+            StateProvinceTap();
         }
 
         private void HandleCountryTapped() {
@@ -117,55 +117,6 @@ namespace QuavoRo {
                     CityTownLabel.TextColor = Color.FromHex("CCCCCC");
                 };
 
-                this.Navigation.PushAsync(countryPage, true);
-            });
-        }
-
-        private void HandleStateProvinceTapped() {
-
-            Device.BeginInvokeOnMainThread(() => {
-
-                var countryPage = Container.Resolve<StateProvincePage>();
-                countryPage.StateProvinceSelected += (sender, stateProvince) => {
-
-                    this._stateProvince = stateProvince;
-
-                    StateProvinceLabel.Text = stateProvince.Name;
-                    StateProvinceLabel.TextColor = Color.FromHex("7F8A92");
-
-                    // A new state makes the chosen city stale, so it is cleared and must be picked
-                    // again.
-                    this._cityTown = null;
-
-                    CityTownLabel.Text = Lang.Get(LangKey.ADDRESS_CITY_TOWN);
-                    CityTownLabel.TextColor = Color.FromHex("CCCCCC");
-                };
-
-                // This runs only when the country row is tapped. The country is assumed to be set,
-                // since the state row is shown only after a country has been picked; if _country
-                // is null this line throws.
-                countryPage.CountryId = _country.ID;
-                this.Navigation.PushAsync(countryPage, true);
-            });
-        }
-
-        private void HandleCityTownTapped() {
-
-            Device.BeginInvokeOnMainThread(() => {
-
-                var countryPage = Container.Resolve<CityTownPage>();
-                countryPage.CityTownSelected += (sender, cityTown) => {
-
-                    this._cityTown = cityTown;
-
-                    CityTownLabel.Text = cityTown.Name;
-                    CityTownLabel.TextColor = Color.FromHex("7F8A92");
-                };
-
-                // _stateProvince must already be set. Choosing a country or a state clears the
-                // selected city, but the state itself is null until the user picks one, and
-                // tapping the city row first would throw here.
-                countryPage.StateProvinceId = _stateProvince.ID;
                 this.Navigation.PushAsync(countryPage, true);
             });
         }

@@ -8,7 +8,6 @@ using iOSSpecific = Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace QuavoRo
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AdditionalDeliveryInfoPage : ContentPage
     {
         private static readonly Color LabelTextColor = Color.FromHex("#7F8A92");
@@ -16,18 +15,26 @@ namespace QuavoRo
         private static readonly Color PlaceholderTextColor = Color.FromHex("#CCCCCC");
 
         /// <summary>
-        /// MAIN CONSTRUCTOR
+        /// The controls InitializeComponent builds.
         /// </summary>
-        public AdditionalDeliveryInfoPage ()
-        {
-            InitializeComponent ();
+        Label SelectShippingDateLabel;
+        Label SelectedDayPickerTitle;
+        Label SelectedMonthPickerTitle;
+        Label SelectedYearPickerTitle;
+        Label SelectedShippingTimePickerTitle;
+        Label PaymentPageLabel;
+        Picker DayPicker;
+        Picker MonthPicker;
+        Picker YearPicker;
+        Picker ShippingTimePicker;
+        Frame DeliveryTimeFrame;
+        Frame GiftNoteFrame;
+        Frame PaymentPageFrame;
+        Editor GiftNoteEditor;
+        StackLayout PaymentPageLayout;
+        StackLayout ContentMainLayout;
 
-            //Init delivery selection date widgets 
-            InitDeliverySelectionWidgets();
-
-            //Init gift note 
-            InitGiftNote(); 
-        }
+        private string _additionalDeliveryDate;
 
         public string AdditionalDeliveryDate
         {

@@ -134,17 +134,8 @@ namespace QuavoRo
 
                 if (response.ResponseStatus == RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == 0)
                 {
-                    _checkoutResult = response.Data.Data;
-
-                    // Pop this page before pushing the confirmation, so going back from the
-                    // confirmation does not return to this checkout step.
-                    Navigation.PopAsync().ContinueWith(t =>
-                    {
-                        Utilities.ExecuteOnMainThread(async () =>
-                        {
-                            await Navigation.PushAsync(new OrderSuccessPage(_sessionService, _shopService, _userService, _checkoutResult, _waitingDialog, _messageDialog));
-                        });
-                    });
+                    // The order goes on to its payment page.
+                    OnCheckoutResponse(response);
                 }
                 else
                 {

@@ -7,8 +7,6 @@ using QuavoRo.Network;
 using QuavoRo.Services;
 using QuavoRo.UI;
 using QuavoRo.UI.Dialogs;
-using QuavoRo.UI.Screens;
-using QuavoRo.Api.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -199,12 +197,12 @@ namespace QuavoRo
                     QuantityPicker.ItemsSource = pieceItemSource;
                     break;
 
-                case StockType.Kilogram:
+                case StockType.kg:
                     QuantityPicker.Title = Lang.Get(LangKey.KG);
                     QuantityPicker.ItemsSource = Items;
                     break;
 
-                case StockType.Gram:
+                case StockType.gram:
                     QuantityPicker.Title = Lang.Get(LangKey.GRAM);
                     QuantityPicker.ItemsSource = Items;
                     break;

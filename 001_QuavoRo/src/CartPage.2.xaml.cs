@@ -1,6 +1,5 @@
 using FFImageLoading.Svg.Forms;
 using Plugin.DeviceInfo;
-using QuavoRo.Adapter;
 using QuavoRo.Behaviors;
 using QuavoRo.Helpers;
 using QuavoRo.UI;
@@ -10,10 +9,11 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
+using GradientStop = Xamarin.Forms.PancakeView.GradientStop;
+using GradientStopCollection = Xamarin.Forms.PancakeView.GradientStopCollection;
 
 namespace QuavoRo
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CartPage : LazyLoadedContentPage
     {
         /// <summary>
@@ -602,41 +602,12 @@ namespace QuavoRo
             Content = rootLayout;
         }
 
-        void OnStartShoppingFrameTapped(object sender, EventArgs e)
+        /// <summary>
+        /// One cart row, as CartPage.xaml's list template had it.
+        /// </summary>
+        static object LoadDataTemplate()
         {
-            // Assumes the app's main page is a MenuMasterPage whose Detail is a NavigationPage;
-            // any other shape throws InvalidCastException here.
-            MenuMasterPage menuMasterPage = (MenuMasterPage)CurrentApp.MainPage;
-            NavigationPage navigationPage = (NavigationPage)menuMasterPage.Detail;
-
-            menuMasterPage.IsPresented = false;
-
-            // Waits 200 ms before touching the stack, so the flyout close started above gets time
-            // to run first; the pops are then marshalled back to the main thread, since navigation
-            // must happen there.
-            Task.Run(async delegate
-            {
-                await Task.Delay(200);
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    // The loop pops once for every CategoryPage found in the stack, not by popping
-                    // that page itself; each PopAsync removes the top page, whatever its type.
-                    IReadOnlyList<Page> currentPages = navigationPage.Navigation.NavigationStack;
-
-                    foreach (Page page in currentPages)
-                    {
-                        if (page.GetType() == typeof(CategoryPage))
-                        {
-                            await navigationPage.PopAsync(false);
-                        }
-                    }
-                });
-            });
-        }
-
-        void OnApplyCouponCodeTapped(object sender, EventArgs e)
-        {
-
+            return new ViewCell { View = new CartItemViewCell() };
         }
     }
 }

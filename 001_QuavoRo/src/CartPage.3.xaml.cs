@@ -8,13 +8,10 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Essentials;
-using Renridor.Model.DAL;
-using Renridor.Service.DAL;
 using QuavoRo.Behaviors;
 
 namespace QuavoRo
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CartPage : LazyLoadedContentPage
     {
         /// <summary>

@@ -3,11 +3,11 @@ using QuavoRo.DTO;
 using QuavoRo.Helpers;
 using QuavoRo.Network;
 using QuavoRo.Services;
-using QuavoRo.Settings;
 using QuavoRo.UI;
 using QuavoRo.UI.Dialogs;
 using System;
 using System.Collections.Generic;
+using Unity;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -91,7 +91,7 @@ namespace QuavoRo
             ApproveOrderButton.Text = Lang.Get(LangKey.CONFIRM_CART_ACTION);
             ApproveOrderButton.Clicked += delegate
             {
-                ((MainTabbedPage)parentTabbedPage).GoToCheckoutPage();
+                ContinueToCheckout(ApproveOrderButton, EventArgs.Empty);
             };
         }
 

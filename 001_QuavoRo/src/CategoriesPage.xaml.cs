@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using FFImageLoading.Svg.Forms;
-using QuavoRo.DataAccess;
 using QuavoRo.DTO;
 using QuavoRo.Helpers;
 using QuavoRo.Network;
 using QuavoRo.Services;
 using QuavoRo.UI;
 using QuavoRo.UI.Dialogs;
+using Unity;
 using Unity.Injection;
 using Unity.Resolution;
 using Xamarin.Essentials;
@@ -59,7 +59,7 @@ namespace QuavoRo {
         #region Overrided/Virtual Methods(s)
 
         public void ViewDidLoad () {
-            SetBackButtonTitle (this, Lang.Get (LangKey.BACK));
+            NavigationPage.SetBackButtonTitle (this, Lang.Get (LangKey.BACK));
             BackgroundColor = Color.FromHex (_sessionService.Store.Theme.BackgroundColor);
             IsActiveChanged += CategoriesPage_IsActiveChanged;
 

@@ -1,6 +1,5 @@
 using Plugin.Share;
 using Plugin.Share.Abstractions;
-using QuavoRo.BLL;
 using QuavoRo.DTO;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
@@ -52,7 +51,7 @@ namespace QuavoRo
             // once, so later changes to Page leave it unchanged.
             Title = page.Title;
             // Takes effect only when this page is pushed onto a NavigationPage.
-            NavigationPage.SetHasBackButton(this, true);
+            Xamarin.Forms.NavigationPage.SetHasBackButton(this, true);
 
             // Setting page to load
             Page = page;

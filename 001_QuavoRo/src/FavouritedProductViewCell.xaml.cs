@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel;
 using QuavoRo.Helpers;
 using System.IO.Compression;
-using QuavoRo.Resources;
 using QuavoRo.UI;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -4,7 +4,6 @@ using QuavoRo.Helpers;
 using QuavoRo.Services;
 using QuavoRo.UI;
 using QuavoRo.UI.Dialogs;
-using QuavoRo.Utils;
 using Xamarin.Forms;
 using System.Linq;
 using System.Collections.Generic;
@@ -103,9 +102,9 @@ namespace QuavoRo
 
 			var selectedFilter = ((FilterDTO)e.SelectedItem);
 			
-			if (selectedFilter.ProductFilterType == ProductFilterType.ONE_CHOICE_ATTRIBUTE
-				|| selectedFilter.ProductFilterType == ProductFilterType.MULTIPLE_CHOICE_ATTRIBUTE
-				|| selectedFilter.ProductFilterType == ProductFilterType.COLOR)
+			if (selectedFilter.ProductFilterType == ProductFilterType.OneChoiceAttribute
+				|| selectedFilter.ProductFilterType == ProductFilterType.MultipleChoiceAttribute
+				|| selectedFilter.ProductFilterType == ProductFilterType.Color)
 			{
 				var filterValueListPage = Container.Resolve<FilterValueListPage>(
 					new Unity.Resolution.ParameterOverride(
@@ -123,7 +122,7 @@ namespace QuavoRo
 
 				this.Navigation.PushAsync(filterValueListPage);
 			}
-			else if (selectedFilter.ProductFilterType == ProductFilterType.PRICE)
+			else if (selectedFilter.ProductFilterType == ProductFilterType.Price)
 			{
 				var filterPricePage = Container.Resolve<FilterPricePage>(
 					new Unity.Resolution.ParameterOverride(

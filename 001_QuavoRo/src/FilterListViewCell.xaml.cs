@@ -64,7 +64,7 @@ namespace QuavoRo
 
                 // Non-price filters store a JSON array of values and only the selected names are
                 // shown, for example "Red, Blue". If none are selected the label is left empty.
-                if (filter.ProductFilterType != ProductFilterType.PRICE && !string.IsNullOrEmpty(filter.Value))
+                if (filter.ProductFilterType != ProductFilterType.Price && !string.IsNullOrEmpty(filter.Value))
                 {
                     var objCol = JsonConvert.DeserializeObject<List<FilterValueDTO>>(filter.Value);
 

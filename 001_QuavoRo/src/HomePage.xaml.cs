@@ -209,12 +209,12 @@ namespace QuavoRo
             {
                 switch (item.WidgetType)
                 {
-                    case WidgetType.ImageWidget: // -> ImageWidget
+                    case WidgetType.Image: // -> ImageWidget
                         ImageWidgetContent imageWidget = new ImageWidgetContent(item.ImageWidget);
                         MainStackLayout.Children.Add(imageWidget);
                         break;
 
-                    case WidgetType.SliderWidget: // -> SliderWidget
+                    case WidgetType.Slider: // -> SliderWidget
                         // Sliders without both image dimensions are skipped entirely, since
                         // neither slider control is built for them.
                         if (item.SliderWidget.ImagesHeight != 0 && item.SliderWidget.ImagesWidth != 0)
@@ -235,7 +235,7 @@ namespace QuavoRo
                         }
                         break;
 
-                    case WidgetType.ProductListWidget: // -> ProductListWidget
+                    case WidgetType.ProductList: // -> ProductListWidget
                         if (item.ProductListWidget.ListingType == ProductListWidgetListingType.Horizontal)
                         {
                             // OrderBy is a stable sort on a bool, so in-stock items (false) come
@@ -258,12 +258,12 @@ namespace QuavoRo
                         }
                         break;
 
-                    case WidgetType.CategoryListWidget: // -> CategoryListWidget
+                    case WidgetType.CategoryList: // -> CategoryListWidget
                         CategoryListWidgetContent c_list_widget = new CategoryListWidgetContent(item.CategoryListWidget);
                         MainStackLayout.Children.Add(c_list_widget);
                         break;
 
-                    case WidgetType.CategoryIconWidget: // -> CategoryIconWidget
+                    case WidgetType.CategoryIcon: // -> CategoryIconWidget
                         CategoryIconWidgetContent categoryIconWidget = new CategoryIconWidgetContent(item.CategoryIconWidget);
                         MainStackLayout.Children.Add(categoryIconWidget);
                         break;

@@ -8,7 +8,6 @@ using QuavoRo.Network;
 using QuavoRo.Services;
 using QuavoRo.UI;
 using QuavoRo.UI.Dialogs;
-using QuavoRo.UI.Dialogs.Impl;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -103,13 +102,13 @@ namespace QuavoRo
         public void OnCallFrameTapped(object sender, EventArgs e)
         {
             _messageDialog.Confirm(Lang.Get(LangKey.CONFIRMATION), Lang.Get(LangKey.CALL_PHONE_CONFIRMATION), Lang.Get(LangKey.YES), Lang.Get(LangKey.NO),
-                yesAction: () => { CheckPhoneSelfPermission(); });
+                dismissPositive: () => { CheckPhoneSelfPermission(); });
         }
 
         public void OnDirectionFrameTapped(object sender, EventArgs e)
         {
             _messageDialog.Confirm(Lang.Get(LangKey.CONFIRMATION), Lang.Get(LangKey.MAP_CONFIRMATION), Lang.Get(LangKey.YES), Lang.Get(LangKey.NO),
-                yesAction: () =>
+                dismissPositive: () =>
                 {
                     // Directions open only on Android and iOS; on any other platform the
                     // confirmation does nothing.

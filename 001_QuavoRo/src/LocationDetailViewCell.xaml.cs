@@ -2,8 +2,6 @@ namespace QuavoRo
 {
     using System;
     using QuavoRo.DTO;
-    using QuavoRo.Service;
-    using QuavoRo.Service.Impl;
     using QuavoRo.UI;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
 using QuavoRo.DTO;
 using QuavoRo.Network;
-using QuavoRo.UI.Cells;
 using Xamarin.Forms.Maps;
 using Unity;
 using Unity.Resolution;

@@ -186,7 +186,7 @@ namespace QuavoRo
 				    // the shopper on this screen.
 				    switch (response.Data.CustomerStatus)
 				    {
-					    case CustomerStatus.OK:
+					    case CustomerStatus.Active:
 						    _userService.SessionToken = response.Data.SessionToken;
 						    _userService.Customer = response.Data.Customer;
 
@@ -213,7 +213,7 @@ namespace QuavoRo
 						    break;
 					    // The account is waiting for activation, so no token is stored and the
 					    // page simply closes.
-					    case CustomerStatus.ACTVT_WAIT:
+					    case CustomerStatus.ActivationRequired:
 						    Navigation.PopAsync();
 						    break;
 				    }
@@ -229,7 +229,7 @@ namespace QuavoRo
         {
             try
             {
-                var page = new PageDTO { Title = Lang.Get(LangKey.LOST_MY_PASSWORD), PageType = PageType.INTERNET_PAGE, Url = _sessionService.Store.Settings.LostMyPasswordUrl };
+                var page = new PageDTO { Title = Lang.Get(LangKey.LOST_MY_PASSWORD), PageType = PageType.Url, Url = _sessionService.Store.Settings.LostMyPasswordUrl };
 
                 // The override name "page" must match the WebPage constructor parameter.
                 WebPage webPage = Container.Resolve<WebPage>(new ParameterOverride("page", page));

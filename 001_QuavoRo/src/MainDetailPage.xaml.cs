@@ -9,7 +9,6 @@ using FFImageLoading.Forms;
 
 using QuavoRo.Services;
 
-using QuavoRo.UI.Views;
 using QuavoRo.UI.Dialogs;
 
 using QuavoRo.DTO;

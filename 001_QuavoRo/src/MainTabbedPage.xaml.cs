@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using Plugin.Badge.Abstractions;
 using QuavoRo.Behaviors;
 using QuavoRo.Services;
 using QuavoRo.UI;

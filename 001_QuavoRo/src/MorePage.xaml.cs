@@ -181,7 +181,7 @@ namespace QuavoRo
             // Only web pages that need a login are fetched from the server before they open. Every
             // other page, including protected pages of other types, opens at once in WebPage with
             // the PageDTO from the store's list.
-            if (tappedPage.IsLoginRequired && tappedPage.PageType == PageType.WEBPAGE) {
+            if (tappedPage.IsLoginRequired && tappedPage.PageType == PageType.Url) {
                 _waitingDialog.Show(this, Lang.Get(LangKey.LOADING_PROCESS));
 
                 // The waiting dialog shown above is hidden only in HandleGetPageCompleted, so this

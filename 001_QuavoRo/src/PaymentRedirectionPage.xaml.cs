@@ -79,7 +79,7 @@ namespace QuavoRo
         {
             BackgroundColor = Color.FromHex(_sessionService.Store.Theme.BackgroundColor);
             
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
             
             TitleMainLayout.BackgroundColor = Color.FromHex(_sessionService.Store.Theme.HeaderBackgroundColor);
 

@@ -48,15 +48,15 @@ namespace QuavoRo {
     protected override void OnAppearing() {
       base.OnAppearing();
       _webView.PageName = "TaksitSeçenekleri";
-      if ( _additionalContent.AdditionalContentType == ProductAdditionalContentType.URL ) {
+      if ( _additionalContent.AdditionalContentType == ProductAdditionalContentType.Url ) {
         _webView.Source = _additionalContent.Url;
       }
-      else if ( _additionalContent.AdditionalContentType == ProductAdditionalContentType.HTML ) {
+      else if ( _additionalContent.AdditionalContentType == ProductAdditionalContentType.Content ) {
         _webView.Source = new HtmlWebViewSource {
           Html = _additionalContent.Body
         };
       }
-      else if ( _additionalContent.AdditionalContentType == ProductAdditionalContentType.ASYNC ) {
+      else if ( _additionalContent.AdditionalContentType == ProductAdditionalContentType.AsyncContent ) {
         LoadAsyncContent();
       }
     }

@@ -50,16 +50,16 @@ namespace QuavoRo
             CookieWebView.IsEnabled = true;
             // A content type other than URL, Body or Async leaves the web view without a source,
             // so the page stays blank.
-            if (_additionalContent.AdditionalContentType == ProductAdditionalContentType.URL)
+            if (_additionalContent.AdditionalContentType == ProductAdditionalContentType.Url)
             {
                 CookieWebView.Source = _additionalContent.Url;
             }
-            else if (_additionalContent.AdditionalContentType == ProductAdditionalContentType.Body)
+            else if (_additionalContent.AdditionalContentType == ProductAdditionalContentType.Content)
             {
                 CookieWebView.Source = new HtmlWebViewSource { Html = _additionalContent.Body };
 
             }
-            else if (_additionalContent.AdditionalContentType == ProductAdditionalContentType.Async)
+            else if (_additionalContent.AdditionalContentType == ProductAdditionalContentType.AsyncContent)
             {
                 LoadAsyncContent();
             }

@@ -36,7 +36,7 @@ namespace QuavoRo
                     // Piece limits are shown as whole numbers, so a Max of 10.0 reads as "10".
                     _messageDialog.Show(Lang.Get(LangKey.WARNING), string.Format(Lang.Get(LangKey.PRODUCT_MAX_QUANTITY_LIMIT), Convert.ToInt32(_product.StockSetting.Max)), Lang.Get(LangKey.OK));
                 }
-                else if (_product.StockSetting.StockType == StockType.Weight)
+                else if (_product.StockSetting.StockType == StockType.kg)
                 {
                     // Weight and Gram limits use invariant culture, so the decimal separator is
                     // always "." whatever the device locale. The unit string is passed as the
@@ -55,7 +55,7 @@ namespace QuavoRo
                 {
                     _messageDialog.Show(Lang.Get(LangKey.WARNING), string.Format(Lang.Get(LangKey.PRODUCT_MIN_QUANTITY_LIMIT), Convert.ToInt32(_product.StockSetting.Min)), Lang.Get(LangKey.OK));
                 }
-                else if (_product.StockSetting.StockType == StockType.Weight)
+                else if (_product.StockSetting.StockType == StockType.kg)
                 {
                     _messageDialog.Show(Lang.Get(LangKey.WARNING), string.Format(Lang.Get(LangKey.PRODUCT_MIN_AMOUNT_LIMIT), Convert.ToDecimal(_product.StockSetting.Min, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture), Lang.Get(LangKey.KG)), Lang.Get(LangKey.OK));
                 }

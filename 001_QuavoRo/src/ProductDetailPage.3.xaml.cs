@@ -1,23 +1,10 @@
-using ExtendedControls;
 using FFImageLoading.Transformations;
 using FFImageLoading.Work;
 using Plugin.Share;
 using Plugin.Share.Abstractions;
-using QuavoRo.Api.Models;
-using QuavoRo.Api.Requests;
-using QuavoRo.GlobalResources;
 using QuavoRo.Services;
-using QuavoRo.Services.Interfaces;
-using QuavoRo.UI.Controls;
 using QuavoRo.UI.Extensions;
-using QuavoRo.UI.TableViewCells;
-using QuavoRo.Util;
-using PanCardView.EventArgs;
-using Prism.Events;
-using Prism.Navigation;
 using Xamarin.Forms;
-using QuavoRo.Services.StorageServices;
-using QuavoRo.Api.Responses;
 
 namespace QuavoRo
 {

@@ -78,6 +78,7 @@ namespace QuavoRo
             ProductMainLayout.IsVisible = false;
             ProductDetailMainLayout.IsVisible = false;
             FavouritedLayout.IsVisible = false;
+            ProductImagesListView.ItemTemplate = CreateProductImageTemplate();
         }
 
         private void InitializeViewControls()
@@ -170,15 +171,15 @@ namespace QuavoRo
 
             switch (_product.StockSetting.StockType)
             {
-                case StockType.INTEGER:
+                case StockType.Piece:
                     // For integer stock, Convert.ToInt32 rounds the default half to even, so 2.5
                     // shows as 2 and 3.5 shows as 4.
                     QuantityEntry.Text = Convert.ToInt32(_product.StockSetting.Default).ToString(CultureInfo.InvariantCulture);
                     break;
-                case StockType.DECIMAL:
+                case StockType.kg:
                     QuantityEntry.Text = _product.StockSetting.Default.ToString(CultureInfo.InvariantCulture);
                     break;
-                case StockType.NONE:
+                case StockType.None:
                     QuantityEntry.Text = _product.StockSetting.Default.ToString(CultureInfo.InvariantCulture);
                     break;
                 default:
@@ -298,7 +299,7 @@ namespace QuavoRo
             // to decide where to navigate.
             _buyNow = buyNow;
             _waitingDialog.Show(this, Lang.Get(LangKey.PROCESSING));
-            _shopService.AddToCart(_sessionService.Store.ID, StoreType.ECOMMERCE, _selectedProductVariant.ID, _quantity, customFieldValues, HandleAddToCartCompleted);
+            _shopService.AddToCart(_sessionService.Store.ID, StoreType.Ecommerce, _selectedProductVariant.ID, _quantity, customFieldValues, HandleAddToCartCompleted);
         }
 
         private void HandleGetProductCompleted(RestResponse<BaseResponse<ProductDTO>> response)

@@ -32,7 +32,7 @@ namespace QuavoRo
                 Image.WidthRequest = width;
                 // Height follows the store's ratio as height per width, so 0.75 on a 360-wide
                 // screen gives 270.
-                Image.HeightRequest = width * _sessionService.Store.Settings.ImageAspectRatio;
+                Image.HeightRequest = width * (double)_sessionService.Store.Settings.ImageAspectRatio;
                 Image.Source = ImageSource.FromUri(new Uri(productImage.LargeUrl));
             }
         }

@@ -51,7 +51,7 @@ namespace QuavoRo
             MainLayout.WidthRequest = _imageWidth;
             // Image height follows the store's aspect ratio, e.g. width 150 with ratio 1.5 gives
             // height 225.
-            ProductImage.HeightRequest = _imageWidth * SessionService.Store.Settings.ImageAspectRatio;
+            ProductImage.HeightRequest = _imageWidth * (double)SessionService.Store.Settings.ImageAspectRatio;
 
             NameLabel.Text = product.Name;
 

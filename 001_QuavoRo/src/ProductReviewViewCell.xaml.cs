@@ -31,7 +31,7 @@ namespace QuavoRo
                 else
                     TitleLabel.IsVisible = false;
 
-                this.AuthorRatingLayout.Children.Add(new RatingControl(data.Rating.Value));
+                this.AuthorRatingLayout.Children.Add(new RatingControl((double)data.Rating.Value));
 
                 if (!string.IsNullOrWhiteSpace(data.Body))
                     BodyLabel.Text = data.Body;

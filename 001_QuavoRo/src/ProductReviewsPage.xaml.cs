@@ -42,7 +42,7 @@ namespace QuavoRo
             //Title
             Title = Lang.Get(LangKey.PRODUCT_REVIEWS);
             // This sets the back-button text that pages pushed on top of this one will show.
-            NavigationPage.SetBackButtonTitle(this, Lang.Get(LangKey.BACK));
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Lang.Get(LangKey.BACK));
             // Color.FromHex takes the theme's hex string.
             BackgroundColor = Color.FromHex(_sessionService.Store.Theme.BackgroundColor);
 

@@ -315,25 +315,25 @@ namespace QuavoRo
 
             switch (sortOrder)
             {
-                case ProductListSortOrderType.DEFAULT:
+                case ProductListSortOrderType.Default:
                     break;
 
-                case ProductListSortOrderType.NAME_ASC:
+                case ProductListSortOrderType.NameAsc:
                     orderby = "name";
                     sort = "asc";
                     break;
 
-                case ProductListSortOrderType.NAME_DESC:
+                case ProductListSortOrderType.NameDesc:
                     orderby = "name";
                     sort = "desc";
                     break;
 
-                case ProductListSortOrderType.PRICE_ASC:
+                case ProductListSortOrderType.PriceAsc:
                     orderby = "price";
                     sort = "asc";
                     break;
 
-                case ProductListSortOrderType.PRICE_DESC:
+                case ProductListSortOrderType.PriceDesc:
                     orderby = "price";
                     sort = "desc";
                     break;
@@ -489,7 +489,7 @@ namespace QuavoRo
                      * Hide old price filter from showing on labels.
                      * 
                      */
-                    else if (selectedFilters.Count == 1 && selectedFilters[0].ProductFilterType == ProductFilterType.NUMERIC && _jsonHelper.DeserializeObject<FilterPriceValueDTO>(selectedFilters[0].Value).SendFilter)
+                    else if (selectedFilters.Count == 1 && selectedFilters[0].ProductFilterType == ProductFilterType.Price && _jsonHelper.DeserializeObject<FilterPriceValueDTO>(selectedFilters[0].Value).SendFilter)
                     {
                         FilterIconImage.Source = null;
                         FilterIconImage.ReplaceStringMap = new Dictionary<string, string> { { "000000", _sessionService.Store.Theme.PrimaryColor } };
@@ -514,7 +514,7 @@ namespace QuavoRo
         protected FilterDTO GetSelectedFilterValues(FilterDTO filter)
         {
             if (!string.IsNullOrEmpty(filter.Value) &&
-                filter.ProductFilterType != ProductFilterType.NUMERIC)
+                filter.ProductFilterType != ProductFilterType.Price)
             {
                 var filterValue = _jsonHelper.DeserializeObject<List<FilterValueDTO>>(filter.Value);
                 var selectedFilterValues = filterValue.Where(x => x.Selected == true).ToList();
@@ -523,17 +523,17 @@ namespace QuavoRo
                 {
                     switch (filter.ProductFilterType)
                     {
-                        case ProductFilterType.BRAND:
+                        case ProductFilterType.Brand:
                             var brands = selectedFilterValues.Select(x => new FilterBrandValueDTO { ID = x.ID, Name = x.Name }).ToList();
                             filter.Value = _jsonHelper.SerializeObject(brands);
                             break;
 
-                        case ProductFilterType.SIZE:
+                        case ProductFilterType.Size:
                             var sizes = selectedFilterValues.Select(x => new FilterSizeValueDTO { ID = x.ID, Name = x.Name }).ToList();
                             filter.Value = _jsonHelper.SerializeObject(sizes);
                             break;
 
-                        case ProductFilterType.COLOR:
+                        case ProductFilterType.Color:
                             var colors = selectedFilterValues.Select(x => new FilterColorValueDTO { ID = x.ID, Name = x.Name }).ToList();
                             filter.Value = _jsonHelper.SerializeObject(colors);
                             break;
@@ -546,7 +546,7 @@ namespace QuavoRo
             }
             else
             {
-                if (!string.IsNullOrEmpty(filter.Value) && filter.ProductFilterType == ProductFilterType.NUMERIC)
+                if (!string.IsNullOrEmpty(filter.Value) && filter.ProductFilterType == ProductFilterType.Price)
                 {
                     return filter;
                 }

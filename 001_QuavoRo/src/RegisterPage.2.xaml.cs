@@ -1,13 +1,9 @@
-using QuavoRo.Api.Helpers;
-using QuavoRo.Api.Models;
-using QuavoRo.Api.Resources;
 using QuavoRo.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace QuavoRo
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RegisterPage : ContentPage
     {
         /// <summary>

@@ -139,7 +139,7 @@ namespace QuavoRo
                 _waitingDialog.Show(this, Lang.Get(LangKey.PROCESSING));
                 // Only the e-mail is trimmed; names, password and phone go out as typed. The
                 // waiting dialog shown above stays up until HandleRegisterCompleted hides it.
-                _shopService.Register(_storeService.StoreID, DeviceType.iOS, _userService.DeviceToken, FirstNameEntry.Text, LastNameEntry.Text, EmailEntry.Text.Trim(), PasswordEntry.Text, PhoneEntry.Text, birthDate, _gender, InfoCheckBox.IsChecked, HandleRegisterCompleted);
+                _shopService.Register(_storeService.StoreID, DeviceType.iPhone, _userService.DeviceToken, FirstNameEntry.Text, LastNameEntry.Text, EmailEntry.Text.Trim(), PasswordEntry.Text, PhoneEntry.Text, birthDate, _gender, InfoCheckBox.IsChecked, HandleRegisterCompleted);
             }
         }
 
@@ -240,10 +240,10 @@ namespace QuavoRo
                 PageDTO page = new PageDTO()
                 {
                     Title = Lang.Get(LangKey.MEMBERSHIP_AGREEMENT),
-                    PageType = PageType.External,
+                    PageType = PageType.Url,
                     Url = _sessionService.Store.TermsAndConditions
                 };
-                IUnityContainer container = UnityContainerHelper.GetCurrentContainer();
+                IUnityContainer container = Container.DefaultContainer;
                 // The WebPage is resolved from the container with the "page" constructor argument
                 // overridden, so the parameter name must match WebPage's constructor.
                 WebPage servicesPage = container.Resolve<WebPage>(new ParameterOverride("page", page));
@@ -259,10 +259,10 @@ namespace QuavoRo
                 PageDTO page = new PageDTO()
                 {
                     Title = Lang.Get(LangKey.PRIVACY_POLICY),
-                    PageType = PageType.External,
+                    PageType = PageType.Url,
                     Url = _sessionService.Store.PrivacyPolicy
                 };
-                IUnityContainer container = UnityContainerHelper.GetCurrentContainer();
+                IUnityContainer container = Container.DefaultContainer;
                 WebPage servicesPage = container.Resolve<WebPage>(new ParameterOverride("page", page));
                 Navigation.PushAsync(servicesPage);
             }

@@ -4,7 +4,6 @@ using ZXing;
 using ZXing.Mobile;
 using QuavoRo.Services;
 using QuavoRo.UI;
-using QuavoRo.Controls;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -68,7 +68,7 @@ namespace QuavoRo
 
             _waitingDialog.Show(this, Lang.Get(LangKey.LOADING_PROCESS));
 
-            DeviceType deviceType = (DeviceInfo.Platform == DevicePlatform.Android) ? DeviceType.ANDROID : DeviceType.IOS;
+            DeviceType deviceType = (DeviceInfo.Platform == DevicePlatform.Android) ? DeviceType.Android : DeviceType.iPhone;
             string deviceUniqueCode = Plugin.DeviceInfo.CrossDeviceInfo.Current.Id;
 
             // The callback may arrive off the UI thread; HandleGetStoreCompleted marshals back

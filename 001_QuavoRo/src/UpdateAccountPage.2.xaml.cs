@@ -17,6 +17,25 @@ namespace QuavoRo
         private static readonly Color SeparatorColor = Color.FromHex("#EEF3F6");
 
         /// <summary>
+        /// The controls InitializeComponent builds.
+        /// </summary>
+        CustomEntry FirstNameEntry;
+        CustomEntry LastNameEntry;
+        CustomEntry PhoneEntry;
+        CustomEntry EmailEntry;
+        Label GenderTitleLabel;
+        Label SelectedGenderPickerTitle;
+        Label BirthDateTitle;
+        Label SelectedBirthDatePickerTitle;
+        Label InfoTitleLabel;
+        Label UpdateLabel;
+        Picker GenderPicker;
+        DatePicker BirthDatePicker;
+        FlexLayout BirthDateLayout;
+        CheckBox InfoCheckBox;
+        Frame UpdateFrame;
+
+        /// <summary>
         /// Each picker is built 1 unit high and 0 wide, with white text on a white background, so
         /// it never shows itself. The row's tap handler and the Selected…Title label stand in for
         /// it. On iOS, UpdateMode.WhenFinished commits a value only when the picker closes, not

@@ -1,7 +1,6 @@
 using QuavoRo.DTO;
 using QuavoRo.UI;
 using QuavoRo.UI.Dialogs;
-using QuavoRo.ViewModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

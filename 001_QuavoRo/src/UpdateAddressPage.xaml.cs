@@ -220,12 +220,12 @@ namespace QuavoRo
 
         public void OnStateProvinceTapped(object sender, EventArgs e)
         {
-            HandleStateProvinceTapped();
+            Select_Country();
         }
 
         public void OnCityTownTabbed(object sender, EventArgs e)
         {
-            HandleCityTownTapped();
+            Select_StateProvince();
         }
 
         private void HandleCountryTapped()
@@ -250,45 +250,6 @@ namespace QuavoRo
                     CityTownLabel.TextColor = Color.FromHex("CCCCCC");
                 };
                 Navigation.PushAsync(countryPage, true);
-            });
-        }
-
-        private void HandleStateProvinceTapped()
-        {
-            Device.BeginInvokeOnMainThread(() => {
-                var stateProvincePage = Container.Resolve<StateProvincePage>();
-                // The picker returns the country with the region, so _country is replaced too. The
-                // city is cleared because it depends on the region.
-                stateProvincePage.StateProvinceSelected += delegate (object sender, Tuple<CountryDTO, StateProvinceDTO> tuple)
-                {
-                    _country = tuple.Item1;
-                    _stateProvince = tuple.Item2;
-                    StateProvinceLabel.Text = _stateProvince.Name;
-                    StateProvinceLabel.TextColor = Color.FromHex("7F8A92");
-                    ChangeAddressSelectTypes(_country);
-                    _cityTown = null;
-                    CityTownLabel.Text = Lang.Get(LangKey.ADDRESS_CITY_TOWN);
-                    CityTownLabel.TextColor = Color.FromHex("CCCCCC");
-                };
-                Navigation.PushAsync(stateProvincePage, true);
-            });
-        }
-
-        private void HandleCityTownTapped()
-        {
-            Device.BeginInvokeOnMainThread(() => {
-                var cityTownPage = Container.Resolve<CityTownPage>();
-                // The city picker returns the full country, region and city chain. All three
-                // fields are overwritten so they stay consistent with each other.
-                cityTownPage.CityTownSelected += delegate (object sender, Tuple<CountryDTO, StateProvinceDTO, CityTownDTO> tuple)
-                {
-                    _country = tuple.Item1;
-                    _stateProvince = tuple.Item2;
-                    _cityTown = tuple.Item3;
-                    CityTownLabel.Text = _cityTown.Name;
-                    CityTownLabel.TextColor = Color.FromHex("7F8A92");
-                };
-                Navigation.PushAsync(cityTownPage, true);
             });
         }
 

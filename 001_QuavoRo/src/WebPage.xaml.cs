@@ -85,7 +85,7 @@ namespace QuavoRo
         public void LoadPage()
         {
             // Every type other than URL is rendered as inline HTML from Body.
-            if (_page.PageType == PageType.URL)
+            if (_page.PageType == PageType.Url)
             {
                 MainWebView.Source = _page.Url;
             }

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
@@ -24,6 +25,7 @@ namespace FFImageLoading.Svg.Forms
 
         public Dictionary<string, string> ReplaceStringMap { get; private set; }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static SvgImageSource FromResource(string resource, Assembly resolvingAssembly = null, int vectorWidth = 0, int vectorHeight = 0, bool useDipUnits = true, Dictionary<string, string> replaceStringMap = null)
         {
             var assembly = resolvingAssembly ?? Assembly.GetCallingAssembly();

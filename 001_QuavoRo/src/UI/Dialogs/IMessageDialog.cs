@@ -16,6 +16,6 @@ namespace QuavoRo.UI.Dialogs
         /// Exactly one of dismissPositive or dismissNegative is meant to run, depending on the
         /// button chosen.
         /// </summary>
-        void Confirm(string title, string message, string positiveButtonTitle, string negativeButtonTitle, Action dismissPositive, Action dismissNegative);
+        void Confirm(string title, string message, string positiveButtonTitle, string negativeButtonTitle, Action dismissPositive, Action dismissNegative = null);
     }
 }

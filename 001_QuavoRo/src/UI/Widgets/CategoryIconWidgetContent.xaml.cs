@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using QuavoRo.Api;
-using QuavoRo.UI.Products;
 
 namespace QuavoRo.UI.Widgets
 {
