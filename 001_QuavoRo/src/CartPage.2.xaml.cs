@@ -52,7 +52,7 @@ namespace QuavoRo
 
         static string FontResource(string key)
         {
-            return (string)Application.Current.Resources[key];
+            return (OnPlatform<string>)Application.Current.Resources[key];
         }
 
         static ImageSource SvgResource(string source)

@@ -24,6 +24,7 @@ namespace QuavoRo
         private CartDTO _cart;
         private bool _isTabbedRoot;
 
+        [InjectionConstructor]
         public CartPage (
             ISessionService sessionService,
             ShopService shopService,

@@ -6,7 +6,7 @@ namespace QuavoRo
     /// All resolves share one container created on first use, so types must be registered on
     /// DefaultContainer before resolving.
     /// </summary>
-    public static class Container
+    public static partial class Container
     {
         static Container()
         {

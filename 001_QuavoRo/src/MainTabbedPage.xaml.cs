@@ -32,10 +32,10 @@ namespace QuavoRo
 			// Instance always points at the most recently constructed tab page.
 			MainTabbedPage._instance = this;
 
-			this.On<Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
+			this.On<Xamarin.Forms.PlatformConfiguration.Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
 
 			// Disabling swipe means tabs change only by tapping.
-			On<Android>().SetIsSwipePagingEnabled(false);
+			On<Xamarin.Forms.PlatformConfiguration.Android>().SetIsSwipePagingEnabled(false);
 			// Override names must match HomePage's constructor parameter names. The typed
 			// InjectionParameter lets a null push notification still resolve as a string.
 			NavigationPage home = new NavigationPage(Container.Resolve<HomePage>(new Unity.Resolution.ParameterOverride("isTabbedRoot",true),

@@ -27,6 +27,7 @@ namespace QuavoRo
         private DateTime? birthDate;
         private bool _isFromCart;
 
+        [InjectionConstructor]
         public RegisterPage(ShopService shopService, IStoreService storeService, IUserService userService, ISessionService sessionService, IWaitingDialog waitingDialog, IMessageDialog messageDialog, bool isFromCart)
         {
             InitializeComponent();

@@ -217,10 +217,10 @@ namespace QuavoRo
 
         private static string GetFontFamily(string key)
         {
-            // The cast throws InvalidCastException if the key holds a non-string value. A missing
-            // key throws KeyNotFoundException, so the app resources must define every font key
-            // used here.
-            return (string)Application.Current.Resources[key];
+            // The font resources are OnPlatform<string>, converted to the running platform's value.
+            // A missing key throws KeyNotFoundException, so the app resources must define every
+            // font key used here.
+            return (OnPlatform<string>)Application.Current.Resources[key];
         }
 
         private static ImageSource ConvertImageSource(string value)

@@ -1,6 +1,7 @@
 using System;
 using QuavoRo.DTO;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
 
 using QuavoRo.Services;
 using QuavoRo.Network;
@@ -9,18 +10,12 @@ using QuavoRo.UI.Dialogs;
 
 namespace QuavoRo
 {
-	public static class Container
+	public static partial class Container
 	{
-		private static readonly UnityContainer instance;
+		private static UnityContainer instance { get { return DefaultContainer; } }
 		private static bool _initialized;
 
 		public static bool IsInitialized { get { return _initialized; } set { _initialized = value; } }
-
-		static Container()
-		{
-			instance = new UnityContainer();
-			_initialized = false;
-		}
 
 		public static UnityContainer Instance { get { return instance; } }
 
@@ -60,16 +55,6 @@ namespace QuavoRo
             instance.RegisterInstance<CartService>(instance.Resolve<CartService>());
 
 			_initialized = true;
-		}
-
-		public static ResolveType Resolve<ResolveType>() where ResolveType : class
-		{
-			return instance.Resolve<ResolveType>();
-		}
-
-		public static ResolveType Resolve<ResolveType>(params ResolverOverride[] overrides) where ResolveType : class
-		{
-			return instance.Resolve<ResolveType>(overrides);
 		}
 	}
 }

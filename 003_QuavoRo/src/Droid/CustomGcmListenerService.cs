@@ -40,25 +40,25 @@ namespace QuavoRo.Droid
             // the "pushNotification" extra.
             Intent intent = new Intent(this, typeof(SplashScreen));
             intent.AddFlags(ActivityFlags.ClearTop);
-            if (selectedNotificationLinkType == PushNotificationLinkType.PRODUCT)
+            if (selectedNotificationLinkType == PushNotificationLinkType.Product)
             {
-                pushNotification.PushNotificationLinkType = PushNotificationLinkType.PRODUCT;
+                pushNotification.PushNotificationLinkType = PushNotificationLinkType.Product;
                 pushNotification.ProductID = objectID;
             }
-            else if (selectedNotificationLinkType == PushNotificationLinkType.CATEGORY)
+            else if (selectedNotificationLinkType == PushNotificationLinkType.Category)
             {
-                pushNotification.PushNotificationLinkType = PushNotificationLinkType.CATEGORY;
+                pushNotification.PushNotificationLinkType = PushNotificationLinkType.Category;
                 pushNotification.HasChild = hasChild;
                 pushNotification.CategoryID = objectID;
                 pushNotification.CategoryName = name;
             }
             else
             {
-                pushNotification.PushNotificationLinkType = PushNotificationLinkType.WEBLINK;
+                pushNotification.PushNotificationLinkType = PushNotificationLinkType.OnlyMessage;
             }
             // Every type other than product or category ends up here, and the extra is serialized
             // from null. The splash screen then gets no link target and just opens the app.
-            if (pushNotification.PushNotificationLinkType == PushNotificationLinkType.WEBLINK)
+            if (pushNotification.PushNotificationLinkType == PushNotificationLinkType.OnlyMessage)
             {
                 pushNotification = null;
             }

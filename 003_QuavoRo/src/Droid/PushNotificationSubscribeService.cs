@@ -1,5 +1,7 @@
 using QuavoRo.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(QuavoRo.Droid.PushNotificationSubscribeService))]
+
 namespace QuavoRo.Droid
 {
     /// <summary>

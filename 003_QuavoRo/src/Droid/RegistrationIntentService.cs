@@ -87,7 +87,7 @@ namespace QuavoRo.Droid
         {
             if (
                 response.ResponseStatus == RestResponseStatus.Completed &&
-                response.Data.ErrorCode == (int)ErrorCode.None)
+                response.Data.ErrorCode == 0)
             {
                 _userService.DeviceToken = _deviceTokenString;
                 // Storing the version code with the token ties the registration to this build.

@@ -5,7 +5,7 @@ namespace QuavoRo.UI.Dialogs
     /// <summary>
     /// Each Show overload shows a single button; Confirm shows two and runs one callback for each.
     /// </summary>
-    public interface IMessageDialog
+    public partial interface IMessageDialog
     {
         void Show(string title, string message, string buttonTitle);
         /// <summary>

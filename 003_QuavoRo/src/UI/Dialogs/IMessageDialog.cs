@@ -3,7 +3,7 @@ using QuavoRo.UI;
 
 namespace QuavoRo.UI.Dialogs
 {
-    public interface IMessageDialog
+    public partial interface IMessageDialog
     {
         void Show(object parent, string title, string message, string buttonTitle);
 
@@ -16,6 +16,6 @@ namespace QuavoRo.UI.Dialogs
         /// Each action runs for its matching button.
         /// </summary>
         void Confirm(object parent, string title, string message, string positiveButtonTitle, string negativeButtonTitle, 
-           Action dismissPositive, Action dismissNegative);
+           Action dismissPositive, Action dismissNegative = null);
     }
 }

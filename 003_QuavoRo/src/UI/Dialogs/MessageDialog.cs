@@ -11,10 +11,17 @@ namespace QuavoRo.UI.Dialogs
 {
     /// <summary>
     /// Each dialog is non-cancelable, so back or outside taps never close it, only its buttons.
-    /// parent must be an Android Context, or the cast throws.
+    /// parent must be an Android Context, or the cast throws. The forms without a parent show on
+    /// the activity the Forms app runs in.
     /// </summary>
     public class MessageDialog : IMessageDialog
     {
+        public void Show(string title, string message, string buttonTitle) => Show(Xamarin.Forms.Forms.Context, title, message, buttonTitle);
+
+        public void Show(string title, string message, string buttonTitle, Action dismiss) => Show(Xamarin.Forms.Forms.Context, title, message, buttonTitle, dismiss);
+
+        public void Confirm(string title, string message, string positiveButtonTitle, string negativeButtonTitle, Action dismissPositive, Action dismissNegative = null) => Confirm(Xamarin.Forms.Forms.Context, title, message, positiveButtonTitle, negativeButtonTitle, dismissPositive, dismissNegative);
+
         public void Show(object parent, string title, string message, string buttonTitle)
         {
             var builderSuccess = new AlertDialog.Builder((Context)parent);
@@ -37,7 +44,7 @@ namespace QuavoRo.UI.Dialogs
             builderSuccess.Create().Show();
         }
 
-        public void Confirm(object parent, string title, string message, string positiveButtonTitle, string negativeButtonTitle, Action dismissPositive, Action dismissNegative)
+        public void Confirm(object parent, string title, string message, string positiveButtonTitle, string negativeButtonTitle, Action dismissPositive, Action dismissNegative = null)
         {
             var builderSuccess = new AlertDialog.Builder((Context)parent);
             builderSuccess.SetTitle(title);

@@ -19,9 +19,9 @@ namespace QuavoRo.UI.Dialogs
 
         public void Show(object parentView)
         {
-            // parentView must be an Android Context, usually the Activity; any other object throws
-            // InvalidCastException.
-            _progressDialog = new ProgressDialog((Android.Content.Context)parentView);
+            // parentView is an Android Context, usually the Activity; a Forms page shows the dialog
+            // on the activity the Forms app runs in.
+            _progressDialog = new ProgressDialog(parentView as Android.Content.Context ?? Xamarin.Forms.Forms.Context);
             _progressDialog.Indeterminate = true;
             // The user cannot dismiss it, so only Hide closes it.
             _progressDialog.SetCancelable(false);
@@ -33,7 +33,7 @@ namespace QuavoRo.UI.Dialogs
         {
             // The text is kept for later Show(parentView) calls.
             _text = text;
-            _progressDialog = new ProgressDialog((Android.Content.Context)parentView);
+            _progressDialog = new ProgressDialog(parentView as Android.Content.Context ?? Xamarin.Forms.Forms.Context);
             _progressDialog.Indeterminate = true;
             _progressDialog.SetCancelable(false);
             _progressDialog.SetMessage(_text);
