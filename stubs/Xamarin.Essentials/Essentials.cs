@@ -19,6 +19,19 @@ namespace Xamarin.Essentials
 
         public static PermissionStatus PermissionAnswer { get; set; } = PermissionStatus.Granted;
 
+        /// <summary>
+        /// A new device: no events, no permission asked yet.
+        /// </summary>
+        public static void Reset()
+        {
+            lock (All)
+            {
+                All.Clear();
+            }
+            PermissionAnswer = PermissionStatus.Granted;
+            Permissions.Reset();
+        }
+
         internal static void Record(string text)
         {
             lock (All)
@@ -168,6 +181,14 @@ namespace Xamarin.Essentials
                     DeviceEvents.Record("permission " + typeof(TPermission).Name + ": " + status);
                 }
                 return Task.FromResult(status);
+            }
+        }
+
+        internal static void Reset()
+        {
+            lock (_statuses)
+            {
+                _statuses.Clear();
             }
         }
 

@@ -39,6 +39,17 @@ namespace AndroidHost
         }
 
         /// <summary>
+        /// Forgets the app, as a new process would: no app, no message subscriptions.
+        /// </summary>
+        public static void Reset()
+        {
+            App = null;
+            Activity = null;
+            _visible = new List<Page>();
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(MessagingCenter.Instance, null);
+        }
+
+        /// <summary>
         /// True while the Forms app's activity is the one on screen.
         /// </summary>
         public static bool IsShowing => App != null && Activity != null && ActivityManager.Top == Activity && ActivityManager.Stack.Contains(Activity);

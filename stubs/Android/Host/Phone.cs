@@ -30,6 +30,24 @@ namespace AndroidHost
         }
 
         /// <summary>
+        /// A new device with the app freshly installed: no activities, preferences, dialogs,
+        /// notifications or recorded events.
+        /// </summary>
+        public static void Reset()
+        {
+            Start();
+            ActivityManager.Reset();
+            UiLoop.Invoke(FormsHost.Reset);
+            Xamarin.Essentials.DeviceEvents.Reset();
+            Plugin.Share.CrossShare.Current.Shared.Clear();
+            lock (UiLoop.Crashes)
+            {
+                UiLoop.Crashes.Clear();
+            }
+            _eventsShown = _essentialsShown = _sharedShown = _crashesShown = 0;
+        }
+
+        /// <summary>
         /// Starts a launcher activity of the app, with the given string extras, as the system does
         /// for the launcher icon or a notification.
         /// </summary>
