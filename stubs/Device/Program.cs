@@ -4,7 +4,7 @@
 //   tap <target>            a dialog button, a tab, "menu", "<back", or an element by x:Name/id/text
 //   type <target> = <text>  into an entry (then Done)
 //   pick <target> = <item>  in a picker (a date as yyyy-MM-dd)
-//   back | scan <code> | wait <seconds> | screen | quit
+//   back | scroll [<list>] | scan <code> | wait <seconds> | screen | quit
 //   push <key>=<value>;...  a push message reaches the app
 //   notification <text>     tap a notification in the tray
 //   launch <activity> [<extra>=<value>]   e.g. launch SplashActivity pushNotification={...}
@@ -56,6 +56,9 @@ namespace QuavoRo.Device
                             break;
                         case "back":
                             Phone.Back();
+                            break;
+                        case "scroll":
+                            Phone.Scroll(rest);
                             break;
                         case "scan":
                             Phone.Scan(rest);

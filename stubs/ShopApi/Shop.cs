@@ -375,6 +375,8 @@ namespace QuavoRo.ShopApi
                 AverageRating = row.Reviews.Count == 0 ? (decimal?)null : Math.Round(row.Reviews.Average(r => r.Rating ?? 0), 1),
                 Reviews = row.Reviews
             };
+            // Async content comes by its own request.
+            product.AdditionalContents.Where(c => c.AdditionalContentType == ProductAdditionalContentType.AsyncContent).ToList().ForEach(c => c.Body = null);
             foreach (var variant in product.Variants)
             {
                 variant.ProductID = product.ID;
@@ -559,7 +561,7 @@ namespace QuavoRo.ShopApi
             {
                 StockAlerts.Add((customer.ID, variantID));
             }
-            return "We will e-mail " + customer.Email + " when " + product.Name + " is back in stock.";
+            return product.Name + " stoğa girdiğinde " + customer.Email + " adresine haber vereceğiz.";
         }
 
         // ---- cart ----

@@ -4,6 +4,7 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Support.V4.Content;
 using Magnet.Mobile.Droid;
+using Plugin.Badge.Abstractions;
 using QuavoRo.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -27,8 +28,8 @@ namespace QuavoRo.Droid
         }
 
         /// <summary>
-        /// The cart tab's badge binds to Count and BadgeColor of the cart page's binding context;
-        /// each count the cart service publishes is set there, no badge for "0".
+        /// Each cart count the cart service publishes goes on the cart tab's badge, as
+        /// MainTabbedPage sets it at start: no badge for "0".
         /// </summary>
         class CartUpdatedReceiver : BroadcastReceiver
         {
@@ -38,7 +39,8 @@ namespace QuavoRo.Droid
                 var cartPage = (MainTabbedPage.Instance?.Children[2] as Xamarin.Forms.NavigationPage)?.RootPage;
                 if (cartPage != null)
                 {
-                    cartPage.BindingContext = new { Count = count == "0" ? null : count, BadgeColor = Color.FromHex("#ff0000") };
+                    TabBadge.SetBadgeText(cartPage, count == "0" ? null : count);
+                    TabBadge.SetBadgeColor(cartPage, Color.FromHex("#ff0000"));
                 }
             }
         }

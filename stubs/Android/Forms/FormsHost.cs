@@ -17,7 +17,7 @@ namespace AndroidHost
     {
         private static List<Page> _visible = new List<Page>();
         private static bool _hooked;
-        private static readonly ConditionalWeakTable<BindableObject, Dictionary<object, Element>> _rows = new ConditionalWeakTable<BindableObject, Dictionary<object, Element>>();
+        private static readonly ConditionalWeakTable<BindableObject, Tuple<IEnumerable, Dictionary<object, Element>>> _rows = new ConditionalWeakTable<BindableObject, Tuple<IEnumerable, Dictionary<object, Element>>>();
         private static readonly ConditionalWeakTable<Element, Tuple<BindableObject, object>> _rowOf = new ConditionalWeakTable<Element, Tuple<BindableObject, object>>();
         private static readonly ConditionalWeakTable<WebView, string> _loaded = new ConditionalWeakTable<WebView, string>();
 
@@ -208,11 +208,26 @@ namespace AndroidHost
 
         /// <summary>
         /// The rows of a list, one realized template per item, kept for the item so its state
-        /// stays.
+        /// stays; a new ItemsSource makes new rows, as a list view does.
         /// </summary>
         private static Dictionary<object, Element> Rows(BindableObject list, IEnumerable source, DataTemplate template)
         {
-            var cache = _rows.GetOrCreateValue(list);
+            if (!_rows.TryGetValue(list, out var cached) || cached.Item1 != source)
+            {
+                if (cached == null)
+                {
+                    list.PropertyChanged += (sender, e) =>
+                    {
+                        if (e.PropertyName == "ItemsSource")
+                        {
+                            _rows.Remove(list);
+                        }
+                    };
+                }
+                cached = Tuple.Create(source, new Dictionary<object, Element>());
+                _rows.AddOrUpdate(list, cached);
+            }
+            var cache = cached.Item2;
             var rows = new Dictionary<object, Element>();
             if (source == null)
             {
@@ -284,7 +299,8 @@ namespace AndroidHost
         private static Dictionary<Element, string> Names(IEnumerable<Element> elements)
         {
             var names = new Dictionary<Element, string>();
-            foreach (var owner in elements.Where(e => e.GetType().Assembly != typeof(Element).Assembly))
+            var owners = elements.Concat(elements.Select(e => e.Parent).OfType<Cell>()).Distinct();
+            foreach (var owner in owners.Where(e => e.GetType().Assembly != typeof(Element).Assembly))
             {
                 for (var type = owner.GetType(); type != null && type.Assembly != typeof(Element).Assembly; type = type.BaseType)
                 {
@@ -451,6 +467,9 @@ namespace AndroidHost
                 case View view when tap != "":
                     var image = ImageName(view);
                     return name == null && image == null ? null : "*" + (name ?? "") + (image == null ? "" : "(" + image + ")");
+                case Image _:
+                case FFImageLoading.Forms.CachedImage _:
+                    return name == null ? null : "(" + name + ")";
                 default:
                     return null;
             }
@@ -464,6 +483,14 @@ namespace AndroidHost
         /// </summary>
         public static Element Find(string target)
         {
+            // "Name#2" is the second element that answers to Name.
+            var nth = 1;
+            var hash = target.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(target.Substring(hash + 1), out var n))
+            {
+                nth = n;
+                target = target.Substring(0, hash);
+            }
             var chain = VisibleChain();
             var roots = new List<Element>();
             var flyout = chain.OfType<MasterDetailPage>().FirstOrDefault();
@@ -474,10 +501,23 @@ namespace AndroidHost
             roots.Add(chain.LastOrDefault());
             var elements = roots.Where(r => r != null).SelectMany(r => Elements(r)).ToList();
             var names = Names(elements);
-            return elements.FirstOrDefault(e => names.TryGetValue(e, out var n) && n == target)
-                ?? elements.FirstOrDefault(e => Text(e)?.Trim() == target || (e is Entry entry && entry.Placeholder == target) || (e is WebView w && WebPages.HasLink(w, target)))
-                ?? elements.FirstOrDefault(e => IsTappable(e) && ImageName(e) == target)
-                ?? elements.FirstOrDefault(e => Text(e)?.IndexOf(target, StringComparison.CurrentCultureIgnoreCase) >= 0);
+            var matches = new Func<Element, bool>[]
+            {
+                e => names.TryGetValue(e, out var name) && name == target,
+                e => Text(e)?.Trim() == target || (e is Entry entry && entry.Placeholder == target) || (e is WebView w && WebPages.HasLink(w, target))
+                    || (e is Picker picker && (picker.Title == target || (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : null) == target)),
+                e => IsTappable(e) && ImageName(e) == target,
+                e => Text(e)?.IndexOf(target, StringComparison.CurrentCultureIgnoreCase) >= 0
+            };
+            foreach (var match in matches)
+            {
+                var found = elements.Where(match).Skip(nth - 1).FirstOrDefault();
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
         }
 
         public static bool Tap(string target)
@@ -495,15 +535,15 @@ namespace AndroidHost
             {
                 return SendBackButtonPressed();
             }
+            if (tab != null)
+            {
+                tabs.CurrentPage = tab;
+                return true;
+            }
             var element = Find(target);
             if (element == null)
             {
-                if (tab == null)
-                {
-                    return false;
-                }
-                tabs.CurrentPage = tab;
-                return true;
+                return false;
             }
             switch (element)
             {
@@ -601,6 +641,21 @@ namespace AndroidHost
                 default:
                     return false;
             }
+        }
+
+        /// <summary>
+        /// Scrolls the first list on the page (or the named one) to its last item.
+        /// </summary>
+        public static bool Scroll(string target)
+        {
+            var list = string.IsNullOrEmpty(target) ? Elements(VisibleChain().LastOrDefault()).OfType<ItemsView>().FirstOrDefault() : Find(target) as ItemsView;
+            if (list == null)
+            {
+                return false;
+            }
+            var count = list.ItemsSource?.Cast<object>().Count() ?? 0;
+            list.SendScrolled(new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = Math.Max(0, count - 4), CenterItemIndex = Math.Max(0, count - 2), LastVisibleItemIndex = count - 1 });
+            return true;
         }
 
         public static bool Scan(string code, ZXing.BarcodeFormat format)

@@ -196,7 +196,7 @@ namespace AndroidHost
         {
             Act("type into as \"" + target + "\"", () =>
             {
-                var top = ActivityManager.Top;
+                var top = ActivityManager.Dialogs.Count > 0 ? null : ActivityManager.Top;
                 return top != null && (top == FormsHost.Activity ? FormsHost.Type(target, text) : NativeType != null && NativeType(top, target, text));
             });
         }
@@ -205,7 +205,7 @@ namespace AndroidHost
         {
             Act("pick \"" + value + "\" in \"" + target + "\"", () =>
             {
-                var top = ActivityManager.Top;
+                var top = ActivityManager.Dialogs.Count > 0 ? null : ActivityManager.Top;
                 return top != null && (top == FormsHost.Activity ? FormsHost.Pick(target, value) : NativePick != null && NativePick(top, target, value));
             });
         }
@@ -214,6 +214,14 @@ namespace AndroidHost
         {
             UiLoop.Invoke(ActivityManager.Back);
             WaitIdle();
+        }
+
+        /// <summary>
+        /// Scrolls a list of the screen to its end.
+        /// </summary>
+        public static void Scroll(string target = null)
+        {
+            Act("scroll", () => ActivityManager.Top == FormsHost.Activity && ActivityManager.Dialogs.Count == 0 && FormsHost.Scroll(target));
         }
 
         /// <summary>

@@ -19,6 +19,11 @@ namespace QuavoRo.UI.Dialogs
 
         public void Show(object parentView)
         {
+            // A second Show while one is showing keeps that one, so one Hide closes it.
+            if (_progressDialog != null && _progressDialog.IsShowing)
+            {
+                return;
+            }
             // parentView is an Android Context, usually the Activity; a Forms page shows the dialog
             // on the activity the Forms app runs in.
             _progressDialog = new ProgressDialog(parentView as Android.Content.Context ?? Xamarin.Forms.Forms.Context);
@@ -33,6 +38,11 @@ namespace QuavoRo.UI.Dialogs
         {
             // The text is kept for later Show(parentView) calls.
             _text = text;
+            if (_progressDialog != null && _progressDialog.IsShowing)
+            {
+                _progressDialog.SetMessage(_text);
+                return;
+            }
             _progressDialog = new ProgressDialog(parentView as Android.Content.Context ?? Xamarin.Forms.Forms.Context);
             _progressDialog.Indeterminate = true;
             _progressDialog.SetCancelable(false);
