@@ -211,9 +211,10 @@ namespace QuavoRo
 						    }
 
 						    break;
-					    // The account is waiting for activation, so no token is stored and the
-					    // page simply closes.
+					    // The account is waiting for activation, so no token is stored; the
+					    // shopper is told so and the page closes.
 					    case CustomerStatus.ActivationRequired:
+						    _messageDialog.Show(Lang.Get(LangKey.INFORMATION), Lang.Get(LangKey.ACCOUNT_ACTIVATION_REQUIRED), Lang.Get(LangKey.OK));
 						    Navigation.PopAsync();
 						    break;
 				    }

@@ -36,8 +36,8 @@ namespace QuavoRo.Device
                 var space = line.IndexOf(' ');
                 var command = space < 0 ? line : line.Substring(0, space);
                 var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
-                string Left() => rest.Contains(" = ") ? rest.Substring(0, rest.IndexOf(" = ")).Trim() : rest;
-                string Right() => rest.Contains(" = ") ? rest.Substring(rest.IndexOf(" = ") + 3) : "";
+                string Left() => rest.Contains(" =") ? rest.Substring(0, rest.IndexOf(" =")).Trim() : rest;
+                string Right() => rest.Contains(" =") ? rest.Substring(rest.IndexOf(" =") + 2).TrimStart() : "";
                 Console.WriteLine("> " + line);
                 try
                 {

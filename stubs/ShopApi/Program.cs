@@ -67,7 +67,7 @@ namespace QuavoRo.ShopApi
 
         private static decimal Quantity(HttpContext c)
         {
-            return decimal.TryParse(P(c, "quantity"), NumberStyles.Number, CultureInfo.InvariantCulture, out var value) ? value : throw new ApiError(ErrorCode.Generic, "The quantity is not valid.");
+            return decimal.TryParse(P(c, "quantity"), NumberStyles.Number, CultureInfo.InvariantCulture, out var value) ? value : throw new ApiError(ErrorCode.Generic, "Miktar geçersiz.");
         }
 
         private static DateTime? Date(HttpContext c, string name)
@@ -159,7 +159,7 @@ namespace QuavoRo.ShopApi
             {
                 if (string.IsNullOrEmpty(P(c, "deviceToken")))
                 {
-                    throw new ApiError(ErrorCode.Generic, "The device token is missing.");
+                    throw new ApiError(ErrorCode.Generic, "Cihaz anahtarı eksik.");
                 }
                 shop.PushSubscriptions.Add((byte.Parse(P(c, "deviceType"), CultureInfo.InvariantCulture), P(c, "deviceToken")));
                 return new BaseResponse();
@@ -254,7 +254,7 @@ namespace QuavoRo.ShopApi
             Api(app, shop, "POST", "Checkout/ComplateRedirectPayment", c =>
             {
                 var customer = Customer(c);
-                var order = shop.Orders.FirstOrDefault(o => o.ID == P(c, "orderID") && o.CustomerID == customer.ID) ?? throw new ApiError(ErrorCode.Generic, "The order was not found.");
+                var order = shop.Orders.FirstOrDefault(o => o.ID == P(c, "orderID") && o.CustomerID == customer.ID) ?? throw new ApiError(ErrorCode.Generic, "Sipariş bulunamadı.");
                 if (Flag(c, "isSuccess"))
                 {
                     shop.Pay(order);
@@ -270,7 +270,7 @@ namespace QuavoRo.ShopApi
                 var cart = Cart(c);
                 if (cart.Items.Count == 0)
                 {
-                    throw new ApiError(ErrorCode.Generic, "The cart is empty.");
+                    throw new ApiError(ErrorCode.Generic, "Sepet boş.");
                 }
                 return Data(new ExternalCheckoutDTO
                 {
@@ -308,7 +308,7 @@ namespace QuavoRo.ShopApi
             {
                 var id = P(c, "ID");
                 var location = string.IsNullOrEmpty(id) ? shop.Data.Locations.FirstOrDefault() : shop.Data.Locations.FirstOrDefault(l => l.ID == id);
-                return Data(location ?? throw new ApiError(ErrorCode.Generic, "The location was not found."));
+                return Data(location ?? throw new ApiError(ErrorCode.Generic, "Mağaza bulunamadı."));
             });
 
             MapWeb(app, shop);
@@ -323,7 +323,7 @@ namespace QuavoRo.ShopApi
         {
             if (cart.Items.Count == 0)
             {
-                throw new ApiError(ErrorCode.Generic, "The cart is empty.");
+                throw new ApiError(ErrorCode.Generic, "Sepet boş.");
             }
             var shippingAddress = shop.Address(customer, P(c, "shippingAddressID"));
             shop.Address(customer, P(c, "billingAddressID"));
@@ -337,7 +337,7 @@ namespace QuavoRo.ShopApi
                 }
             }
             var paymentMethodID = P(c, "paymentMethodID");
-            var payment = paymentMethodID == null ? null : shop.Data.PaymentMethods.FirstOrDefault(m => m.ID == paymentMethodID) ?? throw new ApiError(ErrorCode.Generic, "The payment method was not found.");
+            var payment = paymentMethodID == null ? null : shop.Data.PaymentMethods.FirstOrDefault(m => m.ID == paymentMethodID) ?? throw new ApiError(ErrorCode.Generic, "Ödeme yöntemi bulunamadı.");
             var order = new Order
             {
                 ID = shop.NewID(),

@@ -246,7 +246,7 @@ namespace QuavoRo.ShopApi
 
         public ProductRow Product(string productID)
         {
-            return Data.Products.FirstOrDefault(p => p.ID == productID) ?? throw new ApiError(ErrorCode.Generic, "Product not found.");
+            return Data.Products.FirstOrDefault(p => p.ID == productID) ?? throw new ApiError(ErrorCode.Generic, "Ürün bulunamadı.");
         }
 
         public (ProductRow Product, ProductVariantDTO Variant) Variant(string variantID)
@@ -259,7 +259,7 @@ namespace QuavoRo.ShopApi
                     return (product, variant);
                 }
             }
-            throw new ApiError(ErrorCode.Generic, "Product not found.");
+            throw new ApiError(ErrorCode.Generic, "Ürün bulunamadı.");
         }
 
         private static bool InStock(ProductVariantDTO variant)
@@ -388,7 +388,7 @@ namespace QuavoRo.ShopApi
         public ProductAdditionalContentDTO AdditionalContent(string productID, string id)
         {
             var products = string.IsNullOrEmpty(productID) ? Data.Products : new List<ProductRow> { Product(productID) };
-            return products.SelectMany(p => p.AdditionalContents).FirstOrDefault(c => c.ID == id) ?? throw new ApiError(ErrorCode.Generic, "Content not found.");
+            return products.SelectMany(p => p.AdditionalContents).FirstOrDefault(c => c.ID == id) ?? throw new ApiError(ErrorCode.Generic, "İçerik bulunamadı.");
         }
 
         // ---- accounts ----
@@ -442,19 +442,19 @@ namespace QuavoRo.ShopApi
         {
             if (string.IsNullOrWhiteSpace(firstName) || string.IsNullOrWhiteSpace(lastName) || string.IsNullOrEmpty(password))
             {
-                throw new ApiError(ErrorCode.Generic, "First name, last name and password are required.");
+                throw new ApiError(ErrorCode.Generic, "Ad, soyad ve şifre zorunludur.");
             }
             if (!IsEmail(email?.Trim()))
             {
-                throw new ApiError(ErrorCode.InvalidEmail, "The e-mail address is not valid.");
+                throw new ApiError(ErrorCode.InvalidEmail, "E-posta adresi geçersiz.");
             }
             if (Data.Customers.Any(c => string.Equals(c.Email, email.Trim(), StringComparison.OrdinalIgnoreCase)))
             {
-                throw new ApiError(ErrorCode.EmailAlreadyRegistered, "This e-mail address is already registered.");
+                throw new ApiError(ErrorCode.EmailAlreadyRegistered, "Bu e-posta adresi ile kayıtlı bir üyelik var.");
             }
             if (Data.Store.Settings.RegisterMobileRequired && string.IsNullOrWhiteSpace(phone))
             {
-                throw new ApiError(ErrorCode.InvalidMobilNumber, "A phone number is required.");
+                throw new ApiError(ErrorCode.InvalidMobilNumber, "Telefon numarası zorunludur.");
             }
             var customer = new CustomerRow
             {
@@ -477,7 +477,7 @@ namespace QuavoRo.ShopApi
         {
             if (string.IsNullOrWhiteSpace(firstName) || string.IsNullOrWhiteSpace(lastName))
             {
-                throw new ApiError(ErrorCode.Generic, "First name and last name are required.");
+                throw new ApiError(ErrorCode.Generic, "Ad ve soyad zorunludur.");
             }
             customer.FirstName = firstName;
             customer.LastName = lastName;
@@ -546,7 +546,7 @@ namespace QuavoRo.ShopApi
         {
             if (Favourites.RemoveAll(f => f.CustomerID == customer.ID && f.ExternalID == favouriteID) == 0)
             {
-                throw new ApiError(ErrorCode.Generic, "Favourite not found.");
+                throw new ApiError(ErrorCode.Generic, "Favori bulunamadı.");
             }
         }
 
@@ -555,7 +555,7 @@ namespace QuavoRo.ShopApi
             var (product, variant) = Variant(variantID);
             if (InStock(variant))
             {
-                throw new ApiError(ErrorCode.Generic, "The product is in stock.");
+                throw new ApiError(ErrorCode.Generic, "Ürün stokta var.");
             }
             if (!StockAlerts.Contains((customer.ID, variantID)))
             {
@@ -584,7 +584,7 @@ namespace QuavoRo.ShopApi
         {
             if (quantity <= 0 || (product.StockSetting.StockType == StockType.Piece && quantity % 1 != 0))
             {
-                throw new ApiError(ErrorCode.Generic, "The quantity is not valid.");
+                throw new ApiError(ErrorCode.Generic, "Miktar geçersiz.");
             }
             if (variant.StockEnabled && quantity > variant.StockQuantity)
             {
@@ -620,7 +620,7 @@ namespace QuavoRo.ShopApi
         public CartResponse UpdateCart(string cartToken, string cartItemID, decimal quantity)
         {
             var cart = Cart(cartToken);
-            var row = cart.Items.FirstOrDefault(i => i.ID == cartItemID) ?? throw new ApiError(ErrorCode.Generic, "The cart item was not found.");
+            var row = cart.Items.FirstOrDefault(i => i.ID == cartItemID) ?? throw new ApiError(ErrorCode.Generic, "Sepet satırı bulunamadı.");
             var (product, variant) = Variant(row.VariantID);
             CheckQuantity(product, variant, quantity);
             row.Quantity = quantity;
@@ -632,7 +632,7 @@ namespace QuavoRo.ShopApi
             var cart = Cart(cartToken);
             if (cart.Items.RemoveAll(i => i.ID == cartItemID) == 0)
             {
-                throw new ApiError(ErrorCode.Generic, "The cart item was not found.");
+                throw new ApiError(ErrorCode.Generic, "Sepet satırı bulunamadı.");
             }
             return new CartResponse { CartToken = cart.Token, CartItemCount = Count(cart) };
         }
@@ -701,7 +701,7 @@ namespace QuavoRo.ShopApi
 
         public AddressRow Address(CustomerRow customer, string addressID)
         {
-            return Addresses.FirstOrDefault(a => a.CustomerID == customer.ID && a.ID == addressID) ?? throw new ApiError(ErrorCode.Generic, "The address was not found.");
+            return Addresses.FirstOrDefault(a => a.CustomerID == customer.ID && a.ID == addressID) ?? throw new ApiError(ErrorCode.Generic, "Adres bulunamadı.");
         }
 
         /// <summary>
@@ -719,14 +719,14 @@ namespace QuavoRo.ShopApi
             address.Phone = form("phone");
             address.VatOffice = form("vatOffice");
             address.VatNumber = form("vatNumber");
-            var country = Data.Countries.FirstOrDefault(c => c.ID == form("countryID")) ?? throw new ApiError(ErrorCode.Generic, "The country was not found.");
+            var country = Data.Countries.FirstOrDefault(c => c.ID == form("countryID")) ?? throw new ApiError(ErrorCode.Generic, "Ülke bulunamadı.");
             if (new[] { address.Name, address.FirstName, address.LastName, address.Street1, address.Phone }.Any(string.IsNullOrWhiteSpace))
             {
-                throw new ApiError(ErrorCode.Generic, "Title, first name, last name, address and phone are required.");
+                throw new ApiError(ErrorCode.Generic, "Adres başlığı, ad, soyad, adres ve telefon zorunludur.");
             }
             if (Data.Store.Settings.Address.IsIdNoRequired && string.IsNullOrEmpty(address.VatNumber))
             {
-                throw new ApiError(ErrorCode.Generic, "The ID / VAT number is required.");
+                throw new ApiError(ErrorCode.Generic, "T.C. kimlik / vergi numarası zorunludur.");
             }
             address.CountryID = country.ID;
             address.CountryName = country.Name;
@@ -740,7 +740,7 @@ namespace QuavoRo.ShopApi
             address.CityTownName = city?.Name ?? cityText;
             if (string.IsNullOrWhiteSpace(address.StateProvinceName) || string.IsNullOrWhiteSpace(address.CityTownName))
             {
-                throw new ApiError(ErrorCode.Generic, "The state and the city are required.");
+                throw new ApiError(ErrorCode.Generic, "İl ve ilçe zorunludur.");
             }
         }
 
@@ -748,7 +748,7 @@ namespace QuavoRo.ShopApi
 
         public ShippingRow ShippingMethod(AddressRow address, string shippingMethodID)
         {
-            return ShippingMethods(address).FirstOrDefault(s => s.ID == shippingMethodID) ?? throw new ApiError(ErrorCode.Generic, "The shipping method is not available for this address.");
+            return ShippingMethods(address).FirstOrDefault(s => s.ID == shippingMethodID) ?? throw new ApiError(ErrorCode.Generic, "Bu kargo seçeneği bu adrese gönderim yapmıyor.");
         }
 
         public List<ShippingRow> ShippingMethods(AddressRow address)
@@ -817,7 +817,7 @@ namespace QuavoRo.ShopApi
 
         public PageDTO Page(string id)
         {
-            return Data.Store.Pages.FirstOrDefault(p => p.ID == id) ?? throw new ApiError(ErrorCode.Generic, "The page was not found.");
+            return Data.Store.Pages.FirstOrDefault(p => p.ID == id) ?? throw new ApiError(ErrorCode.Generic, "Sayfa bulunamadı.");
         }
     }
 }

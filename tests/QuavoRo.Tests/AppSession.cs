@@ -65,6 +65,18 @@ namespace QuavoRo.Tests
             return Screen();
         }
 
+        /// <summary>
+        /// Logs in as the seeded customer from the More tab.
+        /// </summary>
+        public static string Login(string email = "ayse@example.com", string password = "Demo1234")
+        {
+            Tap("Daha Fazla");
+            Tap("Giriş Yap");
+            Type("EmailEntry", email);
+            Type("PasswordEntry", password);
+            return Tap("LoginFrame");
+        }
+
         public void Dispose()
         {
             _api.StopAsync().GetAwaiter().GetResult();

@@ -10,15 +10,6 @@ namespace QuavoRo.Tests
     /// </summary>
     public class ShoppingTests
     {
-        private static string Login()
-        {
-            Tap("Daha Fazla");
-            Tap("Giriş Yap");
-            Type("EmailEntry", "ayse@example.com");
-            Type("PasswordEntry", "Demo1234");
-            return Tap("LoginFrame");
-        }
-
         [Fact]
         public void Home_widget_links_open_their_product_category_search_and_web_page()
         {

@@ -349,7 +349,7 @@ namespace AndroidHost
                 case FileImageSource file: name = file.File; break;
                 case UriImageSource uri: name = uri.Uri?.ToString(); break;
                 case null: return null;
-                default: name = source.ToString(); break;
+                default: name = source.GetType() == typeof(StreamImageSource) ? null : source.ToString(); break;
             }
             if (name == null || name.Contains('/'))
             {
