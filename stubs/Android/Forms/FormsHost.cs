@@ -443,7 +443,7 @@ namespace AndroidHost
             {
                 case Label text:
                     var value = Text(text);
-                    return string.IsNullOrWhiteSpace(value) ? (tap != "" && name != null ? tap + name : null) : tap + label + value.Trim();
+                    return string.IsNullOrWhiteSpace(value) ? (tap != "" && name != null ? tap + name : null) : tap + label + value.Trim().Replace("\n", " | ");
                 case Button button:
                     return "[" + (name == null ? "" : name + ": ") + button.Text + "]";
                 case Entry entry:
