@@ -263,6 +263,10 @@ namespace Android.App
             {
                 parts.AddRange(Items.Select(i => "{" + i + "}"));
             }
+            if (View != null)
+            {
+                parts.Add("(" + NativeScreens.Describe(View) + ")");
+            }
             parts.AddRange(Buttons.Select(b => "[" + b.Text + "]"));
             return string.Join(" ", parts);
         }

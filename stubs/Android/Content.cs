@@ -188,8 +188,39 @@ namespace Android.Content
         }
     }
 
+    /// <summary>
+    /// Content URIs the device hands out for files a user picks (content://device/files/N).
+    /// </summary>
     public class ContentResolver : Java.Lang.Object
     {
+        private static readonly List<string> _files = new List<string>();
+
+        public static Android.Net.Uri Share(string path)
+        {
+            lock (_files)
+            {
+                _files.Add(path);
+                return Android.Net.Uri.Parse("content://device/files/" + (_files.Count - 1));
+            }
+        }
+
+        public static string FileOf(Android.Net.Uri uri)
+        {
+            if (uri.Scheme != "content")
+            {
+                return uri.Path;
+            }
+            lock (_files)
+            {
+                return _files[int.Parse(uri.Path.Substring(uri.Path.LastIndexOf('/') + 1))];
+            }
+        }
+
+        public Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
+        {
+            var rows = new List<string[]> { new[] { System.IO.Path.GetFileName(FileOf(uri)) } };
+            return new Android.Database.RowCursor(new[] { Android.Provider.MediaStore.Images.ImageColumns.DisplayName }, rows);
+        }
     }
 
     public class Intent : Java.Lang.Object
@@ -488,11 +519,31 @@ namespace Android.Content.Res
 
         public static Resources System { get; } = new Resources();
 
+        public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
+
         public class Theme : Java.Lang.Object
         {
         }
 
         public string GetString(int resId) => resId == AppLabel ? AndroidHost.ActivityManager.AppLabel : resId.ToString();
+
+        public Android.Graphics.Drawables.Drawable GetDrawable(int id) => GetDrawable(id, null);
+
+        /// <summary>
+        /// A bitmap drawable of the app's image resource (Resources/drawable/name.png).
+        /// </summary>
+        public Android.Graphics.Drawables.Drawable GetDrawable(int id, Theme theme)
+        {
+            var name = AndroidHost.ResourceTable.NameOf(id);
+            var assembly = AndroidHost.ResourceTable.AppAssembly;
+            var file = assembly.GetManifestResourceNames().First(r => r.Replace('\\', '/').EndsWith("drawable/" + name + ".png"));
+            using (var stream = new System.IO.MemoryStream())
+            {
+                assembly.GetManifestResourceStream(file).CopyTo(stream);
+                var bytes = stream.ToArray();
+                return new Android.Graphics.Drawables.BitmapDrawable(Android.Graphics.BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length));
+            }
+        }
 
         /// <summary>
         /// The id of a resource by name and type ("id", "drawable", "mipmap", "layout"); 0 when

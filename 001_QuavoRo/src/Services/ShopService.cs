@@ -667,11 +667,20 @@ namespace QuavoRo.Services
         /// </summary>
         public void ShowErrorMessage(BaseResponse response)
         {
+            ShowErrorMessage(null, response);
+        }
+
+        /// <summary>
+        /// The same, with the dialog opening on the given screen; null stands for the Forms app's
+        /// own.
+        /// </summary>
+        public void ShowErrorMessage(object parent, BaseResponse response)
+        {
             // A null response means no usable reply came back, so a connection error is shown
             // instead of a service error code. No session state is touched in this case.
             if (response == null)
             {
-                _messageDialog.Show(Lang.Get(LangKey.WARNING), Lang.Get(LangKey.CONNECTION_ERROR), Lang.Get(LangKey.OK));
+                _messageDialog.Show(parent, Lang.Get(LangKey.WARNING), Lang.Get(LangKey.CONNECTION_ERROR), Lang.Get(LangKey.OK));
                 return;
             }
 
@@ -709,7 +718,7 @@ namespace QuavoRo.Services
             {
                 message = GetErrorMessage(response.ErrorCode);
             }
-            _messageDialog.Show(Lang.Get(LangKey.WARNING), message, Lang.Get(LangKey.OK));
+            _messageDialog.Show(parent, Lang.Get(LangKey.WARNING), message, Lang.Get(LangKey.OK));
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using Android.Graphics;
-using Microsoft.Practices.Unity;
 
 using QuavoRo.Helpers;
 using QuavoRo.Services;

@@ -7,7 +7,6 @@ using Android.Views;
 using Android.Widget;
 
 using QuavoRo.DTO;
-using QuavoRo.UI.List;
 
 namespace QuavoRo.Droid
 {

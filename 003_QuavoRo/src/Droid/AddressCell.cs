@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using QuavoRo.DTO;
 using QuavoRo.Services;
-using Microsoft.Practices.Unity;
 
 namespace QuavoRo.Droid
 {

@@ -3,7 +3,6 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Microsoft.Practices.Unity;
 using QuavoRo.Helpers;
 using QuavoRo.Services;
 using QuavoRo.UI;

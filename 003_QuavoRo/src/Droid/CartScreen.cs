@@ -6,9 +6,7 @@ using Android.OS;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
-using Android.InputMethodServices;
 using Android.Graphics;
-using Microsoft.Practices.Unity;
 
 using QuavoRo.Helpers;
 using QuavoRo.UI.Dialogs;
@@ -16,7 +14,6 @@ using QuavoRo.Network;
 using QuavoRo.Services;
 using QuavoRo.DTO;
 using QuavoRo.UI;
-using QuavoRo.UI.List;
 
 namespace QuavoRo.Droid
 {

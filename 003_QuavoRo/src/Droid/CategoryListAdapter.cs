@@ -8,7 +8,6 @@ using Android.Util;
 using Android.App;
 using Android.Support.V7.Widget;
 using QuavoRo.DTO;
-using Bindings.AutoFitTextView;
 
 namespace QuavoRo.Droid
 {

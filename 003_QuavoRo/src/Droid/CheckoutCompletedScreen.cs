@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 
-using Microsoft.Practices.Unity;
 using Square.Picasso;
 
 namespace QuavoRo.Droid
@@ -30,7 +29,7 @@ namespace QuavoRo.Droid
 
         public void ViewDidLoad ()
         {
-            this.Title = UI.Lang.Get(QuavoRo.UI.LangKey.ORDER);
+            this.Title = QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.ORDER);
 
             InitializeViewControls ();
         }
@@ -40,12 +39,12 @@ namespace QuavoRo.Droid
             _checkImageView = this.FindViewById<ImageView> (Resource.Id.CheckoutCompletedScreenCheckImageView);
 
             _successTextView = this.FindViewById<TextView> (Resource.Id.CheckoutCompletedScreenSuccessTextView);
-            _successTextView.Text = UI.Lang.Get(QuavoRo.UI.LangKey.ORDER_SENT).ToUpper();
+            _successTextView.Text = QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.ORDER_SENT).ToUpper();
 
             _infoLinearLayout = this.FindViewById<LinearLayout> (Resource.Id.CheckoutCompletedScreenInfoLinearLayout);
             _okButton = this.FindViewById<Button> (Resource.Id.CheckoutCompletedScreenOkButton);
             _okButton.SetBackgroundColor(ColorHelper.ConvertToColor(SessionService.Store.Theme.PrimaryColor));
-            _okButton.Text = UI.Lang.Get(QuavoRo.UI.LangKey.OK).ToUpper();
+            _okButton.Text = QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.OK).ToUpper();
             _okButton.Click += (object sender, EventArgs e) => 
             {
                 this.NavigateToHome();

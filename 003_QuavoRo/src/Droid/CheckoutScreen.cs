@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Content.PM;
 
-using Microsoft.Practices.Unity;
 using Square.Picasso;
 
 namespace QuavoRo.Droid
@@ -136,7 +135,7 @@ namespace QuavoRo.Droid
         /// </summary>
         public void ViewDidLoad ()
         {
-            this.Title = UI.Lang.Get(QuavoRo.UI.LangKey.ORDER_CONFIRMATION);
+            this.Title = QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.ORDER_CONFIRMATION);
 
             _paymentScrollView = this.FindViewById<ScrollView> (Resource.Id.CheckoutScreenPaymentScrollView);
             _paymentScrollView.Visibility = ViewStates.Gone;
@@ -158,7 +157,7 @@ namespace QuavoRo.Droid
             List<string> paymentMethodList = _checkout.PaymentMethods.Select (x => x.Title).ToList ();
             // Position 0 is a prompt entry, so spinner position N maps to PaymentMethods[N-1]. For
             // example, with two methods, position 2 selects PaymentMethods[1].
-            paymentMethodList.Insert (0, UI.Lang.Get (QuavoRo.UI.LangKey.PAYMENT_METHOD));
+            paymentMethodList.Insert (0, QuavoRo.UI.Lang.Get (QuavoRo.UI.LangKey.PAYMENT_METHOD));
 
             var paymentMethodSpinnerAdapter = new ArrayAdapter<string> (this, Android.Resource.Layout.SimpleSpinnerItem, paymentMethodList.ToArray ());
             paymentMethodSpinnerAdapter.SetDropDownViewResource (Android.Resource.Layout.SimpleSpinnerDropDownItem);
@@ -182,7 +181,7 @@ namespace QuavoRo.Droid
                 {
                     _paymentMethod = _checkout.PaymentMethods[e.Position-1];
 
-                    if (_paymentMethod.PaymentMethodType == (int)QuavoRo.DTO.PaymentMethodType.CREDIT_CARD)
+                    if (_paymentMethod.PaymentMethodType == (int)QuavoRo.DTO.PaymentMethodType.Standard)
                     {
                         _creditCardView.Visibility = ViewStates.Visible;
                     }
@@ -205,36 +204,36 @@ namespace QuavoRo.Droid
 
             _infoLinearLayout = this.FindViewById<LinearLayout> (Resource.Id.CheckoutScreenInfoLinearLayout);
             _infoTitleTextView = this.FindViewById<TextView> (Resource.Id.CheckoutScreenInfoTitleTextView);
-            _infoTitleTextView.Text = UI.Lang.Get(QuavoRo.UI.LangKey.INFORMATION).ToUpper();
+            _infoTitleTextView.Text = QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.INFORMATION).ToUpper();
             _infoTextView = this.FindViewById<TextView> (Resource.Id.CheckoutScreenInfoTextView);
 
             _creditCardView = this.FindViewById<CreditCardView> (Resource.Id.CheckoutScreenCreditCardView);
 
             _subtotalTitleTextView = this.FindViewById<TextView> (Resource.Id.CheckoutScreenSubtotalTitleTextView);
-            _subtotalTitleTextView.Text = UI.Lang.Get(QuavoRo.UI.LangKey.SUBTOTAL).ToUpper();
+            _subtotalTitleTextView.Text = QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.SUBTOTAL).ToUpper();
             _subtotalTextView = this.FindViewById<TextView> (Resource.Id.CheckoutScreenSubtotalTextView);
 
             _discountTitleTextView = this.FindViewById<TextView> (Resource.Id.CheckoutScreenDiscountTitleTextView);
-            _discountTitleTextView.Text = UI.Lang.Get(QuavoRo.UI.LangKey.DISCOUNT).ToUpper();
+            _discountTitleTextView.Text = QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.DISCOUNT).ToUpper();
             _discountTextView = this.FindViewById<TextView> (Resource.Id.CheckoutScreenDiscountTextView);
 
             _taxTitleTextView = this.FindViewById<TextView> (Resource.Id.CheckoutScreenTaxTitleTextView);
-            _taxTitleTextView.Text = UI.Lang.Get(QuavoRo.UI.LangKey.TAX).ToUpper();
+            _taxTitleTextView.Text = QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.TAX).ToUpper();
             _taxTextView = this.FindViewById<TextView> (Resource.Id.CheckoutScreenTaxTextView);
 
             _shippingLinearLayout = this.FindViewById<LinearLayout> (Resource.Id.CheckoutScreenShippingLinearLayout);
             _shippingTitleTextView = this.FindViewById<TextView> (Resource.Id.CheckoutScreenShippingTitleTextView);
-            _shippingTitleTextView.Text = UI.Lang.Get(QuavoRo.UI.LangKey.SHIPPING).ToUpper();
+            _shippingTitleTextView.Text = QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.SHIPPING).ToUpper();
             _shippingTextView = this.FindViewById<TextView> (Resource.Id.CheckoutScreenShippingTextView);
 
             _totalTitleTextView = this.FindViewById<TextView> (Resource.Id.CheckoutScreenTotalTitleTextView);
-            _totalTitleTextView.Text = UI.Lang.Get(QuavoRo.UI.LangKey.TOTAL).ToUpper();
+            _totalTitleTextView.Text = QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.TOTAL).ToUpper();
             _totalTextView = this.FindViewById<TextView> (Resource.Id.CheckoutScreenTotalTextView);
             _totalTextView.SetTextColor(ColorHelper.ConvertToColor(SessionService.Store.Theme.PriceColor));
 
             _checkoutButton = this.FindViewById<Button> (Resource.Id.CheckOutScreenCheckoutButton);
             _checkoutButton.SetBackgroundColor(ColorHelper.ConvertToColor(SessionService.Store.Theme.PrimaryColor));
-            _checkoutButton.Text = UI.Lang.Get(QuavoRo.UI.LangKey.CHECKOUT_ACTION).ToUpper();
+            _checkoutButton.Text = QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.CHECKOUT_ACTION).ToUpper();
             _checkoutButton.Click += (object c, EventArgs d) => 
             {
                 this.Checkout();
@@ -249,22 +248,22 @@ namespace QuavoRo.Droid
         {
             if (_paymentMethod == null)
             {
-                _messageDialog.Show(this, UI.Lang.Get(QuavoRo.UI.LangKey.WARNING), string.Format(UI.Lang.Get(QuavoRo.UI.LangKey.FIELD_IS_REQUIRED_FORMAT), UI.Lang.Get(QuavoRo.UI.LangKey.PAYMENT_METHOD)), UI.Lang.Get(QuavoRo.UI.LangKey.OK));
+                _messageDialog.Show(this, QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.WARNING), string.Format(QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.FIELD_IS_REQUIRED_FORMAT), QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.PAYMENT_METHOD)), QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.OK));
                 return false;
             }
             else
             {
-                if (_paymentMethod.PaymentMethodType == (int) QuavoRo.DTO.PaymentMethodType.CREDIT_CARD)
+                if (_paymentMethod.PaymentMethodType == (int) QuavoRo.DTO.PaymentMethodType.Standard)
                 {
                     if (string.IsNullOrWhiteSpace(_creditCardView.CardOwner))
                     {
-                        _messageDialog.Show(this, UI.Lang.Get(QuavoRo.UI.LangKey.WARNING), string.Format(UI.Lang.Get(QuavoRo.UI.LangKey.FIELD_IS_REQUIRED_FORMAT), UI.Lang.Get(QuavoRo.UI.LangKey.CREDIT_CARD_OWNER)), UI.Lang.Get(QuavoRo.UI.LangKey.OK));
+                        _messageDialog.Show(this, QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.WARNING), string.Format(QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.FIELD_IS_REQUIRED_FORMAT), QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.CREDIT_CARD_OWNER)), QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.OK));
                         return false;
                     }
 
                     if (string.IsNullOrWhiteSpace(_creditCardView.CardNumber))
                     {
-                        _messageDialog.Show(this, UI.Lang.Get(QuavoRo.UI.LangKey.WARNING), string.Format(UI.Lang.Get(QuavoRo.UI.LangKey.FIELD_IS_REQUIRED_FORMAT), UI.Lang.Get(QuavoRo.UI.LangKey.CREDIT_CARD_NUMBER)), UI.Lang.Get(QuavoRo.UI.LangKey.OK));
+                        _messageDialog.Show(this, QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.WARNING), string.Format(QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.FIELD_IS_REQUIRED_FORMAT), QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.CREDIT_CARD_NUMBER)), QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.OK));
                         return false;
                     }
 
@@ -272,13 +271,13 @@ namespace QuavoRo.Droid
                     // that field cannot satisfy this check.
                     if (!_creditCardView.ExpireMonth.HasValue || !_creditCardView.ExpireYear.HasValue)
                     {
-                        _messageDialog.Show(this, UI.Lang.Get(QuavoRo.UI.LangKey.WARNING), string.Format(UI.Lang.Get(QuavoRo.UI.LangKey.FIELD_IS_REQUIRED_FORMAT), UI.Lang.Get(QuavoRo.UI.LangKey.CREDIT_CARD_EXPIRE_DATE)), UI.Lang.Get(QuavoRo.UI.LangKey.OK));
+                        _messageDialog.Show(this, QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.WARNING), string.Format(QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.FIELD_IS_REQUIRED_FORMAT), QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.CREDIT_CARD_EXPIRE_DATE)), QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.OK));
                         return false;
                     }
 
                     if (string.IsNullOrWhiteSpace(_creditCardView.Cvc2))
                     {
-                        _messageDialog.Show(this, UI.Lang.Get(QuavoRo.UI.LangKey.WARNING), string.Format(UI.Lang.Get(QuavoRo.UI.LangKey.FIELD_IS_REQUIRED_FORMAT), UI.Lang.Get(QuavoRo.UI.LangKey.CREDIT_CARD_CVV)), UI.Lang.Get(QuavoRo.UI.LangKey.OK));
+                        _messageDialog.Show(this, QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.WARNING), string.Format(QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.FIELD_IS_REQUIRED_FORMAT), QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.CREDIT_CARD_CVV)), QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.OK));
                         return false;
                     }
                 }
@@ -297,9 +296,9 @@ namespace QuavoRo.Droid
 
                 // Success requires a completed transport, a body, and ErrorCode NONE. Any other
                 // outcome re-checks the cart and shows the server error.
-                if (response.ResponseStatus == QuavoRo.Network.RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == QuavoRo.DTO.DTOErrorCode.NONE)
+                if (response.ResponseStatus == QuavoRo.Network.RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == 0)
                 {
-                    var cartService = this.Container.Resolve<QuavoRo.Services.CartService> ();
+                    var cartService = Container.Resolve<QuavoRo.Services.CartService> ();
                     var cartItemCount = response.Data.Data.Cart.CartItemCount;
                     cartService.UpdateCartText (cartItemCount.ToString());
 
@@ -325,7 +324,7 @@ namespace QuavoRo.Droid
                     {
                         if (response.Data.Data.ShippingMethod.Cost == 0)
                         {
-                            _shippingTextView.Text = UI.Lang.Get(QuavoRo.UI.LangKey.SHIPPING_FREE);
+                            _shippingTextView.Text = QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.SHIPPING_FREE);
                         }
                         else
                         {
@@ -353,7 +352,7 @@ namespace QuavoRo.Droid
 
                 _waitingDialog.Hide();
 
-                if (response.ResponseStatus == QuavoRo.Network.RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == QuavoRo.DTO.DTOErrorCode.NONE)
+                if (response.ResponseStatus == QuavoRo.Network.RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == 0)
                 {
                     if (response.Data.Data.RedirectPayment != null)
                     {
@@ -380,7 +379,7 @@ namespace QuavoRo.Droid
         /// </summary>
         private void CheckoutCompleted (QuavoRo.DTO.CheckoutResultDTO checkoutResult)
         {
-            var cartService = this.Container.Resolve<QuavoRo.Services.CartService>();
+            var cartService = Container.Resolve<QuavoRo.Services.CartService>();
             cartService.UpdateCartText(null);
 
             _userService.CartToken = null;
@@ -393,7 +392,7 @@ namespace QuavoRo.Droid
 
         private void LoadCheckout()
         {
-            _waitingDialog.Show(this, UI.Lang.Get(QuavoRo.UI.LangKey.PROCESSING));
+            _waitingDialog.Show(this, QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.PROCESSING));
             _shopService.GetCheckout(SessionService.Store.ID, _shippingAddressID, _billingAddressID, _shippingMethodID, HandleGetCheckoutCompleted);
         }
 
@@ -405,16 +404,16 @@ namespace QuavoRo.Droid
         {
             if (FieldsAreValid())
             {
-                _waitingDialog.Show(this, UI.Lang.Get(QuavoRo.UI.LangKey.PROCESSING));
+                _waitingDialog.Show(this, QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.PROCESSING));
 
                 switch ((QuavoRo.DTO.PaymentMethodType)_paymentMethod.PaymentMethodType)
                 {
-                    case QuavoRo.DTO.PaymentMethodType.FREE:
-                    case QuavoRo.DTO.PaymentMethodType.REDIRECT:
-                        _shopService.Checkout(SessionService.Store.ID, _paymentMethod.ID, _shippingAddressID, _billingAddressID, _shippingMethodID, null, null, null, null, null, null, HandleCheckoutCompleted);
+                    case QuavoRo.DTO.PaymentMethodType.Manual:
+                    case QuavoRo.DTO.PaymentMethodType.Redirection:
+                        _shopService.Checkout(SessionService.Store.ID, _paymentMethod.ID, _shippingAddressID, _billingAddressID, _shippingMethodID, null, null, null, null, null, null, null, null, null, null, null, HandleCheckoutCompleted);
                         break;
-                    case QuavoRo.DTO.PaymentMethodType.CREDIT_CARD:
-                        _shopService.Checkout(SessionService.Store.ID, _paymentMethod.ID, _shippingAddressID, _billingAddressID, _shippingMethodID, null, _creditCardView.CardOwner, _creditCardView.CardNumber, _creditCardView.ExpireMonth, _creditCardView.ExpireYear, _creditCardView.Cvc2, HandleCheckoutCompleted);
+                    case QuavoRo.DTO.PaymentMethodType.Standard:
+                        _shopService.Checkout(SessionService.Store.ID, _paymentMethod.ID, _shippingAddressID, _billingAddressID, _shippingMethodID, null, _creditCardView.CardOwner, _creditCardView.CardNumber, _creditCardView.ExpireMonth, _creditCardView.ExpireYear, _creditCardView.Cvc2, null, null, null, null, null, HandleCheckoutCompleted);
                         break;
                 }
             }
@@ -465,7 +464,7 @@ namespace QuavoRo.Droid
                         _shopService.ComplateRedirectPayment(SessionService.Store.ID, checkoutResult.OrderID, false, null);
                     }
 
-                    _messageDialog.Show(this, UI.Lang.Get(QuavoRo.UI.LangKey.WARNING), UI.Lang.Get(QuavoRo.UI.LangKey.PAYMENT_REDIRECT_CANCELLED), UI.Lang.Get(QuavoRo.UI.LangKey.OK));
+                    _messageDialog.Show(this, QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.WARNING), QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.PAYMENT_REDIRECT_CANCELLED), QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.OK));
                 }
             }
         }

@@ -6,13 +6,13 @@ using Android.Widget;
 
 namespace QuavoRo.Droid
 {
-    public class ColorHelper
+    public static class ColorHelper
     {
         /// <summary>
         /// Expects hex digits without a leading '#', such as "ffffff"; ParseColor throws on input
         /// it cannot read.
         /// </summary>
-        public static Android.Graphics.Color ConvertToColor(string color)
+        public static Android.Graphics.Color ConvertToColor(this string color)
         {
             return Android.Graphics.Color.ParseColor(string.Format("#{0}", color));
         }

@@ -6,7 +6,6 @@ using Android.Widget;
 using Android.Content;
 using Android.Views;
 using Android.Text;
-using Android.Text.Style;
 using Android.Content.PM;
 using Android.Graphics;
 
@@ -46,9 +45,9 @@ namespace QuavoRo.Droid
 		{
 			base.OnCreate(bundle);
 
-			this._waitingDialog = this.Container.Resolve<IWaitingDialog>();
+			this._waitingDialog = Container.Resolve<IWaitingDialog>();
 			_jsonHelper = Container.Resolve<IJsonHelper>();
-			_shopService = this.Container.Resolve<ShopService>();
+			_shopService = Container.Resolve<ShopService>();
 
 			this.SetContentView(Resource.Layout.country_list_screen);
 			this.ViewDidLoad();

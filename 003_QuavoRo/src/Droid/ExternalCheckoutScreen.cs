@@ -11,7 +11,6 @@ using Java.Lang;
 using Android.Webkit;
 
 using QuavoRo.UI;
-using Microsoft.Practices.Unity;
 using QuavoRo.UI.Dialogs;
 using QuavoRo.DTO;
 using QuavoRo.Helpers;

@@ -14,10 +14,7 @@ using Android.Widget;
 using QuavoRo.DTO;
 using QuavoRo.Network;
 using QuavoRo.UI;
-using File = Java.IO.File;
-using Environment = Android.OS.Environment;
 using Uri = Android.Net.Uri;
-using FileProvider = Android.Support.V4.Content.FileProvider;
 
 
 namespace QuavoRo.Droid

@@ -20,8 +20,6 @@ using QuavoRo.UI.Dialogs;
 
 using Android;
 using Android.Graphics;
-using Android.OS.Storage;
-using Android.Support.V4.App;
 using Android.Support.V4.Content;
 using Android.Util;
 using Android.Views.InputMethods;
@@ -33,16 +31,12 @@ using Android.Gms.Common;
 using ZXing.Mobile;
 
 using ZXing.Common;
-using Android.Graphics.Pdf;
-using Java.IO;
 
-using QuavoRo.UI.Controls;
 
 using Android.Webkit;
 
 using QuavoRo.Shared.DTO;
 
-using Android.Views.Animations;
 
 namespace QuavoRo.Droid
 {
@@ -78,7 +72,7 @@ namespace QuavoRo.Droid
      
         
 
-        public override void OnCreate(Bundle savedInstanceState)
+        protected override void OnCreate(Bundle savedInstanceState)
         {   
             _shopService = Container.Resolve<ShopService>();
             _sessionService = Container.Resolve<ISessionService>();
@@ -281,13 +275,13 @@ namespace QuavoRo.Droid
         public void LoadNotificationPage()
         {
             // Link types other than product or category open nothing.
-            if (_pushNotificationDTO.PushNotificationLinkType == PushNotificationLinkType.PRODUCT) {
+            if (_pushNotificationDTO.PushNotificationLinkType == PushNotificationLinkType.Product) {
            
                 Intent intent = new Intent(this, typeof(ProductDetailScreen));
                 intent.PutExtra("productID", _pushNotificationDTO.ProductID);
                 StartActivity(intent);
             }
-            else if (_pushNotificationDTO.PushNotificationLinkType == PushNotificationLinkType.CATEGORY)
+            else if (_pushNotificationDTO.PushNotificationLinkType == PushNotificationLinkType.Category)
             {
 
                 // HasChild is compared as the exact string "true". Any other value, including
@@ -341,7 +335,7 @@ namespace QuavoRo.Droid
             RunOnUiThread(() =>
             {
                 _waitingDialog.Hide();
-                if (response.ResponseStatus == RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == (int)ErrorCodes.SUCCESS)
+                if (response.ResponseStatus == RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == 0)
                 {
                     var store = SessionService.Store;
                     // The widget list replaces the one in the stored copy, and the store is

@@ -12,7 +12,6 @@ using Android.Support.V7.Widget;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using Microsoft.Practices.Unity;
 using QuavoRo.DTO;
 using QuavoRo.Helpers;
 using QuavoRo.Network;
@@ -26,7 +25,6 @@ using Android.Gms.Location;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Android.Provider;
-using Android.Support.V4.App;
 using Android.Support.V4.Content;
 
 namespace QuavoRo.Droid
@@ -52,10 +50,10 @@ namespace QuavoRo.Droid
       {
          base.OnCreate(bundle);
          
-         _messageDialog = this.Container.Resolve<IMessageDialog>();
-         _jsonHelper = this.Container.Resolve<IJsonHelper>();
-         _waitingDialog = this.Container.Resolve<IWaitingDialog>();
-         _shopService = this.Container.Resolve<ShopService>();
+         _messageDialog = Container.Resolve<IMessageDialog>();
+         _jsonHelper = Container.Resolve<IJsonHelper>();
+         _waitingDialog = Container.Resolve<IWaitingDialog>();
+         _shopService = Container.Resolve<ShopService>();
 
          // A restored bundle wins over the launching intent; without a "location" extra the
          // location stays null and OnResume fetches it from the server.
@@ -278,7 +276,7 @@ namespace QuavoRo.Droid
             _waitingDialog.Hide ();
             // Only a completed response with data and no error code counts as success; anything
             // else shows the server's error message.
-            if (response.ResponseStatus == RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == (int) BaseResponseErrorCode.None) {
+            if (response.ResponseStatus == RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == 0) {
                _location = response.Data.Data;
 
                if (_location != null)

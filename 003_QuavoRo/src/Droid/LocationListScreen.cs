@@ -17,7 +17,6 @@ using Android.Gms.Maps;
 using Android.Gms.Common;
 using Android.Gms.Location;
 using Android.Gms.Maps.Model;
-using Microsoft.Practices.Unity;
 using QuavoRo.UI.Dialogs;
 using System.Linq;
 using QuavoRo.UI;

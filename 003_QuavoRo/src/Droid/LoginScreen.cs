@@ -1,4 +1,3 @@
-using Microsoft.Practices.Unity;
 using QuavoRo.Helpers;
 using QuavoRo.Services;
 using QuavoRo.UI;
@@ -141,7 +140,7 @@ namespace QuavoRo.Droid
 					// open.
 					switch (response.Data.CustomerStatus)
 					{
-						case CustomerStatus.Authorized:
+						case CustomerStatus.Active:
 							_userService.SessionToken = response.Data.SessionToken;
 							_userService.Customer = response.Data.Customer;
 
@@ -157,7 +156,7 @@ namespace QuavoRo.Droid
 							break;
 						// No session token is stored here, yet the screen still reports 100 and
 						// closes once the message is dismissed.
-						case CustomerStatus.RegistrationRequiredForAuthorization:
+						case CustomerStatus.ActivationRequired:
 							_messageDialog.Show(this, Lang.Get(LangKey.INFORMATION), Lang.Get(LangKey.ACCOUNT_ACTIVATION_REQUIRED), Lang.Get(LangKey.OK), () =>
 							{
 								SetResult((Result)100);

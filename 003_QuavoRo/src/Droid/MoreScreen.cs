@@ -7,7 +7,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Java.Lang;
-using Microsoft.Practices.Unity;
 
 using QuavoRo.Api;
 using QuavoRo.Services;

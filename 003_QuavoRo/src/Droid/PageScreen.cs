@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Microsoft.Practices.Unity;
 using Java.Lang;
 
 using QuavoRo.UI;
@@ -87,7 +86,7 @@ namespace QuavoRo.Droid
 
             // Only outside pages without login skip the server. Store text and login pages are
             // fetched first to get the body or the cookies.
-            if (_page.PageType == PageType.EXTERN && !_page.IsLoginRequired)
+            if (_page.PageType == PageType.Url && !_page.IsLoginRequired)
             {
                 _mainWebView.LoadUrl(_page.Url);
             }
@@ -117,7 +116,7 @@ namespace QuavoRo.Droid
                 {
                     // The fetched page decides the path: login-required outside pages load their
                     // URL with cookies, and everything else renders Body as HTML.
-                    if (response.Data.Data.IsLoginRequired && response.Data.Data.PageType == PageType.EXTERN)
+                    if (response.Data.Data.IsLoginRequired && response.Data.Data.PageType == PageType.Url)
                     {                                         
                         LoadPageWithCookies(response.Data.Data);
                     }

@@ -95,9 +95,9 @@ namespace QuavoRo.Droid
 			// empty.
 			if (_additionalContent.AdditionalContentType == ProductAdditionalContentType.Url)
 				_mainWebView.LoadUrl(_additionalContent.Url);
-			else if (_additionalContent.AdditionalContentType == ProductAdditionalContentType.Inline)
+			else if (_additionalContent.AdditionalContentType == ProductAdditionalContentType.Content)
 				_mainWebView.LoadDataWithBaseURL(null, _additionalContent.Body, "text/html", "utf-8", null);
-			else if(_additionalContent.AdditionalContentType == ProductAdditionalContentType.Async)
+			else if(_additionalContent.AdditionalContentType == ProductAdditionalContentType.AsyncContent)
 				LoadAsyncContent();
 		}
 

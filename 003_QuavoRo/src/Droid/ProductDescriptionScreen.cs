@@ -28,7 +28,7 @@ namespace QuavoRo.Droid {
 			_mainWebView.OnResume();
 		}
 		public void ViewDidLoad() {
-			Title = Lang.Get(LangKey.PRODUCT_DESCRIPTION);
+			Title = Lang.Get(LangKey.PRODUCT_INFORMATION);
 			InitializeViewControls();
 			_mainWebView.Settings.DefaultTextEncodingName = "utf-8";
 			_mainWebView.Settings.JavaScriptEnabled = true;

@@ -17,7 +17,7 @@ namespace QuavoRo.Droid {
 			var inflater = (LayoutInflater)context.GetSystemService(Context.LayoutInflaterService);
 			inflater.Inflate(Resource.Layout.product_description_view, this, true);
 			_descriptionButton = FindViewById<Button>(Resource.Id.ProductDescriptionViewDescriptionButton);
-			_descriptionButton.Text = Lang.Get(LangKey.PRODUCT_DESCRIPTION);
+			_descriptionButton.Text = Lang.Get(LangKey.PRODUCT_INFORMATION);
 			_descriptionButton.Click += (sender, e) => {
 				Screen.ShowProductDescription();
 			};

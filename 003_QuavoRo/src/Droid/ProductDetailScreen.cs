@@ -126,11 +126,11 @@ namespace QuavoRo.Droid
 
             base.OnCreate(bundle);
 
-            this._waitingDialog = this.Container.Resolve<IWaitingDialog>();
-            this._messageDialog = this.Container.Resolve<IMessageDialog>();
-            this._shopService = this.Container.Resolve<ShopService>();
-            this._userService = this.Container.Resolve<IUserService>();
-            this._jsonHelper = this.Container.Resolve<IJsonHelper>();
+            this._waitingDialog = Container.Resolve<IWaitingDialog>();
+            this._messageDialog = Container.Resolve<IMessageDialog>();
+            this._shopService = Container.Resolve<ShopService>();
+            this._userService = Container.Resolve<IUserService>();
+            this._jsonHelper = Container.Resolve<IJsonHelper>();
             // A non-null bundle means the activity is being recreated, so the product is restored
             // from the saved JSON and no network call is made. On a first launch only the ID and
             // name come from the intent, and the product stays null until it is fetched.
@@ -320,7 +320,7 @@ namespace QuavoRo.Droid
                     switch (customField.CustomFieldType)
                     {
                         case CustomFieldType.SingleLineText:
-                        case CustomFieldType.Number:
+                        case CustomFieldType.Numeric:
                             value = ((SingleLineTextCustomFieldView)productCustomFieldView).CustomFieldValue;
                             break;
 
@@ -459,7 +459,7 @@ namespace QuavoRo.Droid
                     switch (customField.CustomFieldType)
                     {
                         case CustomFieldType.SingleLineText:
-                        case CustomFieldType.Number:
+                        case CustomFieldType.Numeric:
                             var singleLineTextCustomFieldView = new SingleLineTextCustomFieldView(this);
                             singleLineTextCustomFieldView.Screen = this;
                             singleLineTextCustomFieldView.UpdateData(customField);
@@ -721,7 +721,7 @@ namespace QuavoRo.Droid
                 this._waitingDialog.Hide();
                 if (response.ResponseStatus == RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == 0)
                 {
-                    var cartService = this.Container.Resolve<CartService>();
+                    var cartService = Container.Resolve<CartService>();
                     // The cart badge and the cart token are updated before leaving, so the next
                     // screen sees the new cart.
                     cartService.UpdateCartText(response.Data.CartItemCount.ToString());

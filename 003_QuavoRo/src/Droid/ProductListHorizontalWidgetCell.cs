@@ -7,14 +7,12 @@ using Android.Views;
 using Android.Widget;
 using Android.Support.V7.Widget;
 
-using Java.IO;
 
 using Newtonsoft.Json;
 
 using QuavoRo.DTO;
 using QuavoRo.Services;
 using QuavoRo.Network;
-using QuavoRo.Misc;
 using QuavoRo.UI;
 using QuavoRo.UI.Dialogs;
 

@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 
 using QuavoRo.DTO;
-using QuavoRo.Misc;
 using QuavoRo.UI;
 
 namespace QuavoRo.Droid

@@ -10,7 +10,6 @@ using Android.Support.V7.Widget;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using Microsoft.Practices.Unity;
 using QuavoRo.DTO;
 using QuavoRo.Helpers;
 using QuavoRo.Network;
@@ -32,8 +31,8 @@ namespace QuavoRo.Droid
       {
          base.OnCreate(bundle);
 
-         _shopService = this.Container.Resolve<ShopService>();
-         _waitingDialog = this.Container.Resolve<IWaitingDialog>();
+         _shopService = Container.Resolve<ShopService>();
+         _waitingDialog = Container.Resolve<IWaitingDialog>();
 
          SetContentView(Resource.Layout.page_screen);
          
@@ -118,7 +117,7 @@ namespace QuavoRo.Droid
          // The response callback may run off the UI thread; the list adapter must be set on it.
          RunOnUiThread (() => {
             _waitingDialog.Hide ();
-            if (response.ResponseStatus == RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == (int) BaseResponseErrorCode.None) {
+            if (response.ResponseStatus == RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == 0) {
                _productReviews = (List<ProductReviewDTO>) response.Data.Data;
                   
                _productReviewListAdapter = new ProductReviewListAdapter(this, _productReviews);

@@ -6,7 +6,6 @@ using Android.Widget;
 using Android.Content;
 using Android.Views;
 using Android.Text;
-using Android.Text.Style;
 using Android.Content.PM;
 using Android.Graphics;
 
@@ -60,12 +59,12 @@ namespace QuavoRo.Droid
 		{
 			base.OnCreate(bundle);
 
-			_shopService = this.Container.Resolve<ShopService>();
-			_userService = this.Container.Resolve<IUserService>();
-			this._waitingDialog = this.Container.Resolve<IWaitingDialog>();
-			_messageDialog = this.Container.Resolve<IMessageDialog>();
+			_shopService = Container.Resolve<ShopService>();
+			_userService = Container.Resolve<IUserService>();
+			this._waitingDialog = Container.Resolve<IWaitingDialog>();
+			_messageDialog = Container.Resolve<IMessageDialog>();
 
-			_storeService = this.Container.Resolve<IStoreService> ();
+			_storeService = Container.Resolve<IStoreService> ();
 
 			this.SetContentView(Resource.Layout.register_screen);
 			this.ViewDidLoad();
@@ -240,20 +239,21 @@ namespace QuavoRo.Droid
 
 					// Only Active and Pending are handled; any other status leaves the screen open
 					// with no message.
-					switch (response.Data.CustomerStatus) {
+					switch ((CustomerStatus)response.Data.CustomerStatus) {
 						// An active account is signed in right away by storing the session token
-						// and customer before the confirmation is shown.
+						// and customer before the confirmation is shown; result 100 closes the
+						// account landing screen, as a login does.
 						case CustomerStatus.Active:
 							_userService.SessionToken = response.Data.SessionToken;
 							_userService.Customer = response.Data.Customer;
                             _messageDialog.Show(this, Lang.Get(LangKey.INFORMATION), Lang.Get(LangKey.ACCOUNT_ACTIVATED), Lang.Get(LangKey.OK), () => {
-								this.SetResult(Result.Ok);
+								this.SetResult((Result)100);
 								this.Finish();
 							});
 							break;
-						// A pending account gets no session; it still returns Result.Ok, so the
-						// caller cannot tell the two cases apart by result code.
-						case CustomerStatus.Pending:
+						// A pending account gets no session and returns Result.Ok, so the account
+						// landing screen stays open.
+						case CustomerStatus.ActivationRequired:
                             _messageDialog.Show(this, Lang.Get(LangKey.INFORMATION), Lang.Get(LangKey.ACCOUNT_ACTIVATION_REQUIRED), Lang.Get(LangKey.OK), () => {
 								this.SetResult(Result.Ok);
 								this.Finish();

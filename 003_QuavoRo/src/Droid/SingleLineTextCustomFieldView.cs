@@ -63,7 +63,7 @@ namespace QuavoRo.Droid
             _mainEditText.Hint = customField.Title;
 
             // Types other than Text and Numeric leave whatever input type the layout set.
-            if (_customField.CustomFieldType == CustomFieldType.Text)
+            if (_customField.CustomFieldType == CustomFieldType.SingleLineText)
             {
                 _mainEditText.InputType = Android.Text.InputTypes.ClassText;   
             }

@@ -4,9 +4,9 @@ using Android.Content.PM;
 using Android.Gms.Common;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Graphics.Drawables.Shapes;
 using Android.Net;
 using Android.OS;
+using Android.Views;
 using QuavoRo.DTO;
 using QuavoRo.Network;
 using QuavoRo.Services;
@@ -81,7 +81,7 @@ namespace QuavoRo.Droid
         public void LoadStore()
         {
             _waitingDialog.Show(this, Lang.Get(LangKey.LOADING_PROCESS));
-            _shopService.GetStore(_storeService.StoreID, DeviceType.ANDROID, Helpers.DeviceHelper.GetUniqueId(this), PackageManager.GetPackageInfo(this.PackageName, 0).VersionName, HandleGetStoreCompleted);
+            _shopService.GetStore(_storeService.StoreID, DeviceType.Android, Helpers.DeviceHelper.GetUniqueId(this), PackageManager.GetPackageInfo(this.PackageName, 0).VersionName, HandleGetStoreCompleted);
         }
 
         private void HandleGetStoreCompleted(RestResponse<StoreResponse> response)
@@ -91,7 +91,7 @@ namespace QuavoRo.Droid
                 _waitingDialog.Hide();
                 // Success needs a completed transport, a body and a SUCCESS error code. Anything
                 // else offers a retry that calls LoadStore again, with no limit on attempts.
-                if (response.ResponseStatus == RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == (int)ErrorCodes.SUCCESS)
+                if (response.ResponseStatus == RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == 0)
                 {
                     // Cart tokens older than six hours are dropped. For example, a token created
                     // at 02:00 UTC is cleared at any launch after 08:00 UTC. The badge text is

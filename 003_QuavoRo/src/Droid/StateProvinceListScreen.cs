@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using QuavoRo.Services;
 using QuavoRo.DTO;
 using QuavoRo.UI.Dialogs;
-using Microsoft.Practices.Unity;
 
 namespace QuavoRo.Droid
 {

@@ -17,7 +17,7 @@ namespace QuavoRo.Droid
             if (widgetLink == null) return;
             switch (widgetLink.WidgetLinkType)
             {
-                case WidgetLinkType.CATEGORY:
+                case WidgetLinkType.Category:
                     Intent categoryIntent = new Intent(Application.Context, typeof(CategoryListScreen));
                     categoryIntent.PutExtra("parentCategoryID", widgetLink.CategoryWidgetLink.CategoryID);
                     categoryIntent.PutExtra("parentCategoryName", widgetLink.CategoryWidgetLink.Name);
@@ -37,13 +37,13 @@ namespace QuavoRo.Droid
                     break;
                 // Unlike SEARCH and WEB, this case and CATEGORY do not check their sub-link for
                 // null, so a missing one throws.
-                case WidgetLinkType.PRODUCT:
+                case WidgetLinkType.Product:
                     Intent productDetailIntent = new Intent(Application.Context, typeof(ProductDetailScreen));
                     productDetailIntent.PutExtra("productID", widgetLink.ProductWidgetLink.ProductID);
                     productDetailIntent.PutExtra("productName", widgetLink.ProductWidgetLink.Name);
                     context.StartActivity(productDetailIntent);
                     break;
-                case WidgetLinkType.SEARCH:
+                case WidgetLinkType.Search:
                     if (widgetLink.SearchWidgetLink != null)
                     {
                         Intent productSearchIntent = new Intent(Application.Context, typeof(ProductSearchScreen));
@@ -51,7 +51,7 @@ namespace QuavoRo.Droid
                         context.StartActivity(productSearchIntent);
                     }
                     break;
-                case WidgetLinkType.WEB:
+                case WidgetLinkType.WebLink:
                     if (widgetLink.WebWidgetLink != null)
                     {
                         // The web link travels as a JSON-serialized PageDTO, so PageScreen must
@@ -59,7 +59,7 @@ namespace QuavoRo.Droid
                         var page = new PageDTO()
                         {
                             Title = widgetLink.WebWidgetLink.Title,
-                            PageType = PageType.WEB,
+                            PageType = PageType.Url,
                             Url = widgetLink.WebWidgetLink.WebLink
                         };
                         Intent webIntent = new Intent(Application.Context, typeof(PageScreen));

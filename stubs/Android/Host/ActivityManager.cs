@@ -136,9 +136,11 @@ namespace AndroidHost
             {
                 activity.PerformStart();
                 activity.PerformResume();
+                activity.PerformCreateOptionsMenu();
             }
             if (previous != null && !previous.IsFinishing)
             {
+                previous.PerformSaveInstanceState();
                 previous.PerformStop();
                 if (Attributes(previous.GetType()).NoHistory)
                 {
@@ -217,24 +219,26 @@ namespace AndroidHost
             return new ComponentName(intent.Component);
         }
 
+        /// <summary>
+        /// The system services: the layout inflater (one for each asking context), the input
+        /// method manager and the notification manager.
+        /// </summary>
         public static object GetSystemService(Context context, string name)
         {
+            if (name == Context.LayoutInflaterService)
+            {
+                return Android.Views.LayoutInflater.From(context);
+            }
             lock (_systemServices)
             {
                 if (!_systemServices.TryGetValue(name, out var service))
                 {
-                    service = SystemServiceFactory?.Invoke(context, name) ?? (name == Context.NotificationService ? new NotificationManager() : null);
+                    service = name == Context.NotificationService ? new NotificationManager() : name == Context.InputMethodService ? new Android.Views.InputMethods.InputMethodManager() : null;
                     _systemServices[name] = service;
                 }
                 return service;
             }
         }
-
-        /// <summary>
-        /// Makes the system services the view part of the platform offers (layout inflater, input
-        /// method manager).
-        /// </summary>
-        public static Func<Context, string, object> SystemServiceFactory { get; set; }
 
         public static Permission CheckPermission(string permission) => GrantedPermissions.Contains(permission) ? Permission.Granted : Permission.Denied;
 
@@ -286,11 +290,22 @@ namespace AndroidHost
         private static Dictionary<(string Type, string Name), int> _ids;
         private static Dictionary<int, string> _names;
 
+        /// <summary>
+        /// The id of a resource of the app, named "name" with its type given, or "type/name";
+        /// 0 for none.
+        /// </summary>
         public static int Find(string name, string type, string package)
         {
             Load();
-            return _ids.TryGetValue((type, name), out var id) ? id : 0;
+            if (type == null && name.Contains('/'))
+            {
+                type = name.Substring(0, name.IndexOf('/'));
+                name = name.Substring(name.IndexOf('/') + 1);
+            }
+            return package != "android" && _ids.TryGetValue((type, name), out var id) ? id : 0;
         }
+
+        public static Assembly AppAssembly { get; private set; }
 
         public static string NameOf(int id)
         {
@@ -316,6 +331,7 @@ namespace AndroidHost
                     names[id] = field.Name;
                 }
             }
+            AppAssembly = resource?.Assembly;
             _ids = ids;
             _names = names;
         }

@@ -24,6 +24,11 @@ namespace AndroidHost
         /// </summary>
         public static TimeSpan Patience { get; set; } = TimeSpan.FromSeconds(30);
 
+        static Phone()
+        {
+            NativeScreens.Install();
+        }
+
         public static void Start()
         {
             UiLoop.Start();
@@ -157,6 +162,8 @@ namespace AndroidHost
         /// </summary>
         public static Func<Activity, string, bool> NativeTap { get; set; }
 
+        public static Func<Activity, string, bool> NativeHold { get; set; }
+
         public static Func<Activity, string, string, bool> NativeType { get; set; }
 
         public static Func<Activity, string, string, bool> NativePick { get; set; }
@@ -196,18 +203,31 @@ namespace AndroidHost
         {
             Act("type into as \"" + target + "\"", () =>
             {
-                var top = ActivityManager.Dialogs.Count > 0 ? null : ActivityManager.Top;
-                return top != null && (top == FormsHost.Activity ? FormsHost.Type(target, text) : NativeType != null && NativeType(top, target, text));
+                var top = ActivityManager.Top;
+                var forms = top != null && top == FormsHost.Activity && ActivityManager.Dialogs.Count == 0;
+                return top != null && (forms ? FormsHost.Type(target, text) : top != FormsHost.Activity && NativeType != null && NativeType(top, target, text));
             });
         }
 
+        /// <summary>
+        /// Picks an item of a picker, a number, or a date (yyyy-MM-dd) in an open date dialog.
+        /// </summary>
         public static void Pick(string target, string value)
         {
             Act("pick \"" + value + "\" in \"" + target + "\"", () =>
             {
-                var top = ActivityManager.Dialogs.Count > 0 ? null : ActivityManager.Top;
-                return top != null && (top == FormsHost.Activity ? FormsHost.Pick(target, value) : NativePick != null && NativePick(top, target, value));
+                var top = ActivityManager.Top;
+                var forms = top != null && top == FormsHost.Activity && ActivityManager.Dialogs.Count == 0;
+                return top != null && (forms ? FormsHost.Pick(target, value) : NativePick != null && NativePick(top, target, value));
             });
+        }
+
+        /// <summary>
+        /// Holds a finger on a list row of a native screen (a long click).
+        /// </summary>
+        public static void Hold(string target)
+        {
+            Act("hold as \"" + target + "\"", () => ActivityManager.Dialogs.Count == 0 && ActivityManager.Top != null && NativeHold != null && NativeHold(ActivityManager.Top, target));
         }
 
         public static void Back()

@@ -11,8 +11,8 @@ namespace QuavoRo.UI.Dialogs
 {
     /// <summary>
     /// Each dialog is non-cancelable, so back or outside taps never close it, only its buttons.
-    /// parent must be an Android Context, or the cast throws. The forms without a parent show on
-    /// the activity the Forms app runs in.
+    /// parent must be an Android Context, or the cast throws. The forms without a parent, and a
+    /// null parent, show on the activity the Forms app runs in.
     /// </summary>
     public class MessageDialog : IMessageDialog
     {
@@ -24,7 +24,7 @@ namespace QuavoRo.UI.Dialogs
 
         public void Show(object parent, string title, string message, string buttonTitle)
         {
-            var builderSuccess = new AlertDialog.Builder((Context)parent);
+            var builderSuccess = new AlertDialog.Builder((Context)(parent ?? Xamarin.Forms.Forms.Context));
             builderSuccess.SetTitle(title);
             builderSuccess.SetMessage(message);
             builderSuccess.SetCancelable(false);
@@ -35,7 +35,7 @@ namespace QuavoRo.UI.Dialogs
 
         public void Show(object parent, string title, string message, string buttonTitle, Action dismiss)
         {
-            var builderSuccess = new AlertDialog.Builder((Context)parent);
+            var builderSuccess = new AlertDialog.Builder((Context)(parent ?? Xamarin.Forms.Forms.Context));
             builderSuccess.SetTitle(title);
             builderSuccess.SetMessage(message);
             builderSuccess.SetCancelable(false);
@@ -46,7 +46,7 @@ namespace QuavoRo.UI.Dialogs
 
         public void Confirm(object parent, string title, string message, string positiveButtonTitle, string negativeButtonTitle, Action dismissPositive, Action dismissNegative = null)
         {
-            var builderSuccess = new AlertDialog.Builder((Context)parent);
+            var builderSuccess = new AlertDialog.Builder((Context)(parent ?? Xamarin.Forms.Forms.Context));
             builderSuccess.SetTitle(title);
             builderSuccess.SetMessage(message);
             builderSuccess.SetCancelable(false);

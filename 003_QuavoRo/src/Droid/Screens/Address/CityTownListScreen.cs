@@ -1,11 +1,9 @@
 using Android.App;
-using QuavoRo.Droid.Interfaces;
 using QuavoRo.DTO;
 using QuavoRo.Network;
 using QuavoRo.UI.Dialogs;
 using QuavoRo.UI;
 using System.Collections.Generic;
-using QuavoRo.Managers;
 using QuavoRo.Droid.UI.Adapters;
 using Android.Widget;
 using QuavoRo.Helpers;

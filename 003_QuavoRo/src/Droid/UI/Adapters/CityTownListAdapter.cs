@@ -1,7 +1,6 @@
 using Android.App;
 using Android.OS;
 using Android.Runtime;
-using Android.Text.Method;
 using Android.Util;
 using Android.Views;
 using Android.Webkit;

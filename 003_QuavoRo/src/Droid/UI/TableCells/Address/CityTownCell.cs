@@ -2,12 +2,10 @@ using Android.Graphics;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using QuavoRo.Tasks;
 using QuavoRo.Droid;
 using QuavoRo.DTO;
 using QuavoRo.Network;
 using QuavoRo.Droid.Screens;
-using QuavoRo.Droid.UI.Adapters.TableRowFields;
 using QuavoRo.Droid.UI;
 
 namespace QuavoRo.Droid.UI.TableCells.Address
