@@ -58,6 +58,8 @@ namespace Android.App
 
         public bool IsFinishing { get; internal set; }
 
+        public bool IsDestroyed { get; internal set; }
+
         public virtual string Title { get; set; }
 
         protected virtual void OnCreate(Bundle savedInstanceState)
@@ -114,8 +116,16 @@ namespace Android.App
             ActivityManager.StartActivity(this, intent, requestCode);
         }
 
+        /// <summary>
+        /// Runs the action on the main thread; once the activity is destroyed there is no screen
+        /// left for it to act on (timers the app never stops keep calling), and it is dropped.
+        /// </summary>
         public void RunOnUiThread(Action action)
         {
+            if (IsDestroyed)
+            {
+                return;
+            }
             if (UiLoop.IsMainThread)
             {
                 action();
@@ -142,7 +152,11 @@ namespace Android.App
 
         internal void PerformStop() => OnStop();
 
-        internal void PerformDestroy() => OnDestroy();
+        internal void PerformDestroy()
+        {
+            IsDestroyed = true;
+            OnDestroy();
+        }
 
         internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
     }

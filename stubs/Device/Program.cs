@@ -2,6 +2,8 @@
 // launches an activity of the app and then reads one command a line from standard input,
 // printing the screen after each:
 //   tap <target>            a dialog button, a tab, "menu", "<back", or an element by x:Name/id/text
+//                           ("up" is the action bar's; "X#2" the second X; "X@right" its right edge)
+//   hold <target>           a long press on a list row of a native screen
 //   type <target> = <text>  into an entry (then Done)
 //   pick <target> = <item>  in a picker (a date as yyyy-MM-dd)
 //   back | scroll [<list>] | scan <code> | wait <seconds> | screen | quit
@@ -47,6 +49,9 @@ namespace QuavoRo.Device
                             return 0;
                         case "tap":
                             Phone.Tap(rest);
+                            break;
+                        case "hold":
+                            Phone.Hold(rest);
                             break;
                         case "type":
                             Phone.Type(Left(), Right());

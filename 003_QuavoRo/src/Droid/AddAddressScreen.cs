@@ -158,6 +158,8 @@ namespace QuavoRo.Droid
 				missing = LangKey.ADDRESS_STATE_PROVINCE;
 			else if (_cityTown == null)
 				missing = LangKey.ADDRESS_CITY_TOWN;
+			else if (string.IsNullOrEmpty(_phoneEditText.Text))
+				missing = LangKey.ADDRESS_PHONE;
 
 			if (missing.HasValue)
 			{

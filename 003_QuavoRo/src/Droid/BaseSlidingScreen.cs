@@ -7,8 +7,8 @@ using SlidingMenuSharp;
 namespace QuavoRo.Droid
 {
     /// <summary>
-    /// A screen with the side menu: a header with the store's name over the MenuAdapter rows
-    /// (home, search, categories, account or login, location(s), more).
+    /// A screen with the side menu: a header with the store's name, which opens About, over the
+    /// MenuAdapter rows (home, search, categories, account or login, location(s), more).
     /// </summary>
     public class BaseSlidingScreen : BaseScreen
     {
@@ -23,6 +23,12 @@ namespace QuavoRo.Droid
             var menuView = LayoutInflater.Inflate(Resource.Layout.sliding_menu, null);
             var headerCell = new MenuItemHeaderCell(menuView.FindViewById(Resource.Id.SlidingMenuHeaderLinearLayout));
             headerCell.UpdateData(SessionService.Store.Name);
+            // The header, as the Forms menu's info image, opens the page about the store.
+            headerCell.View.Click += (sender, e) =>
+            {
+                SlidingMenu.ShowContent();
+                StartActivity(new Intent(this, typeof(AboutScreen)));
+            };
 
             _menuAdapter = new MenuAdapter(this);
             _menuAdapter.TableRowSelected += HandleMenuRowSelected;
@@ -36,6 +42,15 @@ namespace QuavoRo.Droid
             SlidingMenu = new SlidingMenu(this);
             SlidingMenu.Menu = menuView;
             SlidingMenu.AttachToActivity(this, SlidingMenu.SlidingContent);
+        }
+
+        /// <summary>
+        /// The rows are made again, so the account row follows a login or logout made meanwhile.
+        /// </summary>
+        protected override void OnResume()
+        {
+            base.OnResume();
+            _menuAdapter.NotifyDataSetChanged();
         }
 
         /// <summary>

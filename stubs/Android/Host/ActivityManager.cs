@@ -30,6 +30,9 @@ namespace AndroidHost
 
         public static HashSet<string> GrantedPermissions { get; } = new HashSet<string>();
 
+        /// <summary>The file chooser an activity opened for a result, while it is open.</summary>
+        public static (Activity Caller, int RequestCode, string Type)? Chooser { get; set; }
+
         private static readonly Dictionary<string, object> _systemServices = new Dictionary<string, object>();
 
         public static Activity Top => Stack.LastOrDefault(a => !a.IsFinishing);
@@ -59,6 +62,7 @@ namespace AndroidHost
                 Notifications.Clear();
                 Events.Clear();
                 GrantedPermissions.Clear();
+                Chooser = null;
                 _systemServices.Clear();
                 SharedPreferences.ClearAll();
             });
@@ -88,6 +92,12 @@ namespace AndroidHost
             if (!UiLoop.IsMainThread)
             {
                 UiLoop.Post(() => StartActivity(from, intent, requestCode));
+                return;
+            }
+            if (intent.Component == null && intent.Action == Intent.ActionGetContent && from is Activity caller && requestCode.HasValue)
+            {
+                // The system's file chooser waits for the user's pick.
+                Chooser = (caller, requestCode.Value, intent.Type);
                 return;
             }
             if (intent.Component == null)
@@ -199,6 +209,12 @@ namespace AndroidHost
         /// </summary>
         public static void Back()
         {
+            if (Chooser is var (caller, requestCode, _))
+            {
+                Chooser = null;
+                caller.PerformActivityResult(requestCode, Result.Canceled, null);
+                return;
+            }
             var dialog = Dialogs.LastOrDefault();
             if (dialog != null)
             {

@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using Android.App;
+using Android.Content;
 using Android.Gms.Maps;
 using Android.Support.V4.Widget;
 using Android.Views;
@@ -48,6 +49,10 @@ namespace AndroidHost
             if (bar.Count > 0)
             {
                 builder.AppendLine("bar: " + string.Join(" ", bar));
+            }
+            if (ActivityManager.Chooser is var (_, _, type))
+            {
+                builder.AppendLine("chooser: a file of " + type + " (pick file = <path>)");
             }
             if (ZXing.Mobile.MobileBarcodeScanner.Open != null)
             {
@@ -185,7 +190,7 @@ namespace AndroidHost
         private static bool Matches(View view, string target)
         {
             return Label(view) == target || view.GetType().Name == target
-                || (view is TextView text && (text.Text?.Trim() == target || (string.IsNullOrEmpty(text.Text) && text.Hint == target)))
+                || (view is TextView text && (text.Text?.Trim() == target || ((view is EditText || string.IsNullOrEmpty(text.Text)) && text.Hint == target)))
                 || (view is WebView web && WebPages.HasLink(web, target));
         }
 
@@ -292,6 +297,12 @@ namespace AndroidHost
         /// </summary>
         public static bool Pick(Activity activity, string target, string value)
         {
+            if (target == "file" && ActivityManager.Chooser is var (caller, requestCode, _))
+            {
+                ActivityManager.Chooser = null;
+                caller.PerformActivityResult(requestCode, Result.Ok, new Intent().SetData(ContentResolver.Share(value)));
+                return true;
+            }
             var dialog = ActivityManager.Dialogs.LastOrDefault();
             if (dialog is DatePickerDialog date)
             {

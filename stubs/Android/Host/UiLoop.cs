@@ -102,15 +102,15 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// True when nothing is due or running, no HTTP request is open and the app has been quiet
-        /// for the given time.
+        /// True when nothing is due or running, no HTTP request is open, no work waits for a pool
+        /// thread and the app has been quiet for the given time.
         /// </summary>
         public static bool IsIdle(TimeSpan quiet)
         {
             lock (_lock)
             {
                 var now = DateTime.UtcNow;
-                return !_running && _openRequests == 0 && !_queue.Exists(x => x.Due <= now) && now - _lastActivity >= quiet;
+                return !_running && _openRequests == 0 && ThreadPool.PendingWorkItemCount == 0 && !_queue.Exists(x => x.Due <= now) && now - _lastActivity >= quiet;
             }
         }
 
