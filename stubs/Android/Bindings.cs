@@ -73,9 +73,6 @@ namespace SlidingMenuSharp
             }
         }
 
-        public bool IsMenuShowing => Visibility == ViewStates.Visible;
-
-        public const int SlidingWindow = 0;
         public const int SlidingContent = 1;
 
         public void AttachToActivity(Android.App.Activity activity, int slideStyle)

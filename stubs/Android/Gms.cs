@@ -34,15 +34,9 @@ namespace Android.Gms.Common.Apis
 
         private readonly List<IConnectionCallbacks> _callbacks = new List<IConnectionCallbacks>();
 
-        public bool IsConnected { get; private set; }
-
         public void Connect()
         {
-            UiLoop.Post(() =>
-            {
-                IsConnected = true;
-                _callbacks.ForEach(c => c.OnConnected(null));
-            });
+            UiLoop.Post(() => _callbacks.ForEach(c => c.OnConnected(null)));
         }
 
         public class Builder : Java.Lang.Object
@@ -112,8 +106,8 @@ namespace Android.Gms.Location
                 {
                     return null;
                 }
-                var parts = (Environment.GetEnvironmentVariable("QUAVORO_DEVICE_LOCATION") ?? "41.0370,28.9850").Split(',');
-                return new Android.Locations.Location(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
+                var position = Xamarin.Essentials.DeviceEvents.Position();
+                return new Android.Locations.Location(position.Latitude, position.Longitude);
             }
 
             public void RequestLocationUpdates(GoogleApiClient client, LocationRequest request, ILocationListener listener)

@@ -25,10 +25,6 @@ namespace Android.Graphics
 
         public static Color Black => new Color(0, 0, 0);
 
-        public static Color White => new Color(255, 255, 255);
-
-        public static Color Transparent => new Color(0);
-
         /// <summary>
         /// Reads "#RRGGBB" or "#AARRGGBB"; anything else throws, as on Android.
         /// </summary>

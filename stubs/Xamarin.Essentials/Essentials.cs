@@ -20,6 +20,16 @@ namespace Xamarin.Essentials
         public static PermissionStatus PermissionAnswer { get; set; } = PermissionStatus.Granted;
 
         /// <summary>
+        /// Where the device is: the setting QUAVORO_DEVICE_LOCATION ("latitude,longitude").
+        /// </summary>
+        public static Location Position()
+        {
+            var setting = Environment.GetEnvironmentVariable("QUAVORO_DEVICE_LOCATION") ?? "41.0370,28.9850";
+            var parts = setting.Split(',');
+            return new Location(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
         /// A new device: no events, no permission asked yet.
         /// </summary>
         public static void Reset()
@@ -259,9 +269,7 @@ namespace Xamarin.Essentials
             {
                 throw new PermissionException("LocationWhenInUse permission was not granted");
             }
-            var setting = Environment.GetEnvironmentVariable("QUAVORO_DEVICE_LOCATION") ?? "41.0370,28.9850";
-            var parts = setting.Split(',');
-            return new Location(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
+            return DeviceEvents.Position();
         }
     }
 }

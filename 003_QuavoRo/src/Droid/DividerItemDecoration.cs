@@ -10,7 +10,6 @@ namespace QuavoRo.Droid
     public class DividerItemDecoration : RecyclerView.ItemDecoration
     {
         public const int HORIZONTAL_LIST = LinearLayoutManager.Horizontal;
-        public const int VERTICAL_LIST = LinearLayoutManager.Vertical;
 
         public int Orientation { get; private set; }
 

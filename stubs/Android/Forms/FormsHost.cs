@@ -483,14 +483,8 @@ namespace AndroidHost
         /// </summary>
         public static Element Find(string target)
         {
-            // "Name#2" is the second element that answers to Name.
-            var nth = 1;
-            var hash = target.LastIndexOf('#');
-            if (hash > 0 && int.TryParse(target.Substring(hash + 1), out var n))
-            {
-                nth = n;
-                target = target.Substring(0, hash);
-            }
+            int nth;
+            (target, nth) = Nth(target);
             var chain = VisibleChain();
             var roots = new List<Element>();
             var flyout = chain.OfType<MasterDetailPage>().FirstOrDefault();
@@ -606,6 +600,15 @@ namespace AndroidHost
         /// <summary>
         /// Types into an entry or editor and presses the keyboard's Done key.
         /// </summary>
+        /// <summary>
+        /// "Name#2" is the second element that answers to Name.
+        /// </summary>
+        public static (string Name, int Nth) Nth(string target)
+        {
+            var hash = target.LastIndexOf('#');
+            return hash > 0 && int.TryParse(target.Substring(hash + 1), out var n) ? (target.Substring(0, hash), n) : (target, 1);
+        }
+
         public static bool Type(string target, string text)
         {
             switch (Find(target))

@@ -206,9 +206,8 @@ namespace AndroidHost
             }
             roots.AddRange((activity.OptionsMenu?.Items ?? new List<MenuItem>()).Where(i => i.ActionView != null).Select(i => i.ActionView));
             var hits = roots.SelectMany(r => Walk(r, null, -1, null)).ToList();
-            var hash = target.LastIndexOf('#');
-            var nth = hash > 0 && int.TryParse(target.Substring(hash + 1), out var n) ? n : 1;
-            target = nth > 1 || target.EndsWith("#1") ? target.Substring(0, hash) : target;
+            int nth;
+            (target, nth) = FormsHost.Nth(target);
             var byLabel = hits.Where(h => Label(h.View) == target).ToList();
             return (byLabel.Count > 0 ? byLabel : hits.Where(h => Matches(h.View, target)).ToList()).Skip(nth - 1).FirstOrDefault();
         }
