@@ -375,7 +375,44 @@ namespace Android.Widget
         }
     }
 
-    public class ListView : AdapterView
+    public class AbsListView : AdapterView
+    {
+        public class ScrollEventArgs : EventArgs
+        {
+            public ScrollEventArgs(AbsListView view, int firstVisibleItem, int visibleItemCount, int totalItemCount)
+            {
+                View = view;
+                FirstVisibleItem = firstVisibleItem;
+                VisibleItemCount = visibleItemCount;
+                TotalItemCount = totalItemCount;
+            }
+
+            public AbsListView View { get; }
+
+            public int FirstVisibleItem { get; }
+
+            public int VisibleItemCount { get; }
+
+            public int TotalItemCount { get; }
+        }
+
+        public AbsListView(Context context) : base(context)
+        {
+        }
+
+        public event EventHandler<ScrollEventArgs> Scroll;
+
+        /// <summary>
+        /// The finger scrolls the list to its end: its last four rows show.
+        /// </summary>
+        public void ScrollToEnd()
+        {
+            var count = RawAdapter?.Count ?? 0;
+            Scroll?.Invoke(this, new ScrollEventArgs(this, Math.Max(0, count - 4), Math.Min(count, 4), count));
+        }
+    }
+
+    public class ListView : AbsListView
     {
         public ListView(Context context) : base(context)
         {

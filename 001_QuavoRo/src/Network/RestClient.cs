@@ -13,7 +13,7 @@ namespace QuavoRo.Network
     /// <summary>
     /// IRestClient over HttpClient. The URL is the base URL plus the request's resource; the
     /// setting QUAVORO_API_BASE_URL, when set, replaces the base URLs. The callback runs on a
-    /// worker thread once the answer is read.
+    /// worker thread once the answer is read; a null callback is not called.
     /// </summary>
     public class RestClient : IRestClient
     {
@@ -82,7 +82,7 @@ namespace QuavoRo.Network
                     response.Message = e.Message;
                 }
             }
-            callback(response);
+            callback?.Invoke(response);
         }
     }
 }

@@ -23,7 +23,14 @@ namespace QuavoRo.Droid
 		protected ShopService _shopService;
 
 		private ProductListAdapter _productAdapter;
+		private List<ProductListDTO> _products;
 		private ListView _mainListView;
+
+		private const int PageCount = 40;
+		private int _pageIndex;
+		private bool _isLoading;
+		private string _categoryID;
+		private string _searchText;
 
 		protected override void OnCreate(Bundle bundle)
 		{
@@ -40,6 +47,15 @@ namespace QuavoRo.Droid
 				if (_productAdapter != null)
 					_productAdapter.RowButtonClick(e.Position);
 			};
+			// The next page is asked for when the last row of the pages loaded so far shows.
+			_mainListView.Scroll += (sender, e) =>
+			{
+				if (_productAdapter != null && !_isLoading && e.FirstVisibleItem + e.VisibleItemCount >= (_pageIndex + 1) * PageCount)
+				{
+					_pageIndex++;
+					LoadPage();
+				}
+			};
 
 			ViewDidLoad();
 		}
@@ -55,8 +71,17 @@ namespace QuavoRo.Droid
 		/// </summary>
 		protected void LoadList(string categoryID, string searchText)
 		{
+			_categoryID = categoryID;
+			_searchText = searchText;
+			_pageIndex = 0;
+			LoadPage();
+		}
+
+		private void LoadPage()
+		{
+			_isLoading = true;
 			_waitingDialog.Show(this, Lang.Get(LangKey.LOADING_PROCESS));
-			_shopService.GetProductSearch(SessionService.Store.ID, categoryID, searchText, null, false, null, null, null, null, HandleGetProductListCompleted);
+			_shopService.GetProductSearch(SessionService.Store.ID, _categoryID, _searchText, null, false, null, null, _pageIndex, PageCount, HandleGetProductListCompleted);
 		}
 
 		private void HandleGetProductListCompleted(RestResponse<BaseResponse<List<ProductListDTO>>> response)
@@ -66,7 +91,16 @@ namespace QuavoRo.Droid
 				_waitingDialog.Hide();
 				if (response.ResponseStatus == RestResponseStatus.Completed && response.Data != null && response.Data.ErrorCode == 0)
 				{
-					_productAdapter = new ProductListAdapter(this, response.Data.Data);
+					// A later page is added to the list the adapter holds; a failed page stops paging.
+					_isLoading = false;
+					if (_pageIndex > 0)
+					{
+						_products.AddRange(response.Data.Data);
+						_productAdapter.NotifyDataSetChanged();
+						return;
+					}
+					_products = response.Data.Data;
+					_productAdapter = new ProductListAdapter(this, _products);
 					_productAdapter.TableRowSelected += HandleTableRowSelected;
 					_mainListView.Adapter = _productAdapter;
 				}

@@ -112,18 +112,18 @@ namespace QuavoRo.Droid
 
 			_genderSpinner = FindViewById<Spinner> (Resource.Id.RegisterScreenGenderSpinner);
 			// Spinner position 0 is the "select (optional)" entry and clears the gender back to
-			// null; positions 1 and 2 map to female and male in the adapter order below, so
-			// reordering the adapter list changes the values sent.
+			// null; position 1 (female) sends 2 and position 2 (male) sends 1, in the adapter order
+			// below, so reordering the adapter list changes the values sent.
 			_genderSpinner.ItemSelected += (sender, e) => {
 				switch (e.Position) {
 					case 0:
 						_gender = null;
 						break;
 					case 1:
-						_gender = 1;
+						_gender = 2;
 						break;
 					case 2:
-						_gender = 2;
+						_gender = 1;
 						break;
 				}
 			};

@@ -24,6 +24,7 @@ namespace AndroidHost
             Phone.NativeScreen = Print;
             Phone.NativeTap = Tap;
             Phone.NativeHold = Hold;
+            Phone.NativeScroll = Scroll;
             Phone.NativeType = Type;
             Phone.NativePick = Pick;
             Phone.NativeScan = Scan;
@@ -269,6 +270,17 @@ namespace AndroidHost
         {
             var hit = Find(activity, target);
             return hit?.List != null && hit.List.PerformItemLongClick(hit.Position);
+        }
+
+        /// <summary>
+        /// Scrolls the first list of the screen (or the named one) to its end.
+        /// </summary>
+        public static bool Scroll(Activity activity, string target)
+        {
+            var shown = Shown(activity);
+            var list = string.IsNullOrEmpty(target) ? (shown == null ? null : Walk(shown, null, -1, null).Select(h => h.View).OfType<ListView>().FirstOrDefault()) : Find(activity, target)?.View as ListView;
+            list?.ScrollToEnd();
+            return list != null;
         }
 
         /// <summary>

@@ -241,8 +241,11 @@ namespace AndroidHost
         /// </summary>
         public static void Scroll(string target = null)
         {
-            Act("scroll", () => ActivityManager.Top == FormsHost.Activity && ActivityManager.Dialogs.Count == 0 && FormsHost.Scroll(target));
+            Act("scroll", () => ActivityManager.Dialogs.Count == 0 && ActivityManager.Top != null
+                && (ActivityManager.Top == FormsHost.Activity ? FormsHost.Scroll(target) : NativeScroll != null && NativeScroll(ActivityManager.Top, target)));
         }
+
+        public static Func<Activity, string, bool> NativeScroll { get; set; }
 
         /// <summary>
         /// Holds a barcode (EAN-13 unless given) in front of the camera of the scanner on screen.

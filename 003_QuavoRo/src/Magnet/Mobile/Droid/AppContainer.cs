@@ -30,9 +30,9 @@ namespace Magnet.Mobile.Droid
             Container.DefaultContainer.RegisterSingleton<IJsonHelper, JsonHelper>();
             Container.DefaultContainer.RegisterSingleton<IRestClient, RestClient>();
             Container.DefaultContainer.RegisterSingleton<IAssetHelper, AssetHelper>();
-            // CartService and DataNotificationService take the concrete SessionService, which is the
-            // same single instance as ISessionService.
-            Container.DefaultContainer.RegisterSingleton<SessionService>();
+            // Repeats the ISessionService registration above; one SessionService instance is
+            // shared either way.
+            Container.DefaultContainer.RegisterSingleton<ISessionService, SessionService>();
             Container.DefaultContainer.RegisterSingleton<IStoreService, StoreService>();
             Container.DefaultContainer.RegisterSingleton<IUserService, UserService>();
             // Registered by concrete type, so consumers must ask for ShopService itself, not an
