@@ -155,6 +155,7 @@ namespace QuavoRo.ShopApi
         public List<CouponRow> Coupons { get; set; }
         public List<LocationDTO> Locations { get; set; }
         public List<string> ShippingTimes { get; set; }
+        public AdditionalDeliveryInfoDTO AdditionalDeliveryInfo { get; set; }
         public List<CustomFieldDTO> CheckoutCustomFields { get; set; }
         public List<AddressRow> Addresses { get; set; }
     }
@@ -172,6 +173,11 @@ namespace QuavoRo.ShopApi
         private int _nextID = 1000;
 
         public static readonly JsonSerializerOptions Json = new JsonSerializerOptions { PropertyNamingPolicy = null, PropertyNameCaseInsensitive = true };
+
+        /// <summary>
+        /// The store's language: search and the name order compare under it.
+        /// </summary>
+        private CultureInfo Culture => CultureInfo.GetCultureInfo(Data.Store.Language.Code);
 
         public Shop(string seedJson)
         {
@@ -301,7 +307,7 @@ namespace QuavoRo.ShopApi
             if (!string.IsNullOrWhiteSpace(searchText))
             {
                 var text = searchText.Trim();
-                products = products.Where(p => p.Name.Contains(text, StringComparison.CurrentCultureIgnoreCase)
+                products = products.Where(p => Culture.CompareInfo.IndexOf(p.Name, text, CompareOptions.IgnoreCase) >= 0
                     || p.Variants.Any(v => string.Equals(v.Sku, text, StringComparison.OrdinalIgnoreCase) || v.Barcode == text));
             }
             if (!string.IsNullOrEmpty(filterList))
@@ -315,7 +321,8 @@ namespace QuavoRo.ShopApi
             var descending = sort == "desc";
             if (order == "name")
             {
-                list = (descending ? list.OrderByDescending(p => p.Name, StringComparer.CurrentCulture) : list.OrderBy(p => p.Name, StringComparer.CurrentCulture)).ToList();
+                var names = StringComparer.Create(Culture, false);
+                list = (descending ? list.OrderByDescending(p => p.Name, names) : list.OrderBy(p => p.Name, names)).ToList();
             }
             else if (order == "price")
             {
@@ -340,9 +347,10 @@ namespace QuavoRo.ShopApi
                 {
                     return true;
                 }
+                // As typed: a decimal comma (Turkish) or point (English).
                 var value = product.Variants.First().Price;
-                return (!decimal.TryParse(price.MinValue, NumberStyles.Number, CultureInfo.InvariantCulture, out var min) || value >= min)
-                    && (!decimal.TryParse(price.MaxValue, NumberStyles.Number, CultureInfo.InvariantCulture, out var max) || value <= max);
+                return (!decimal.TryParse(price.MinValue?.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var min) || value >= min)
+                    && (!decimal.TryParse(price.MaxValue?.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var max) || value <= max);
             }
             // Value lists: brand, size and colour send the chosen values only; attribute lists send
             // every value with its Selected flag.
@@ -575,9 +583,20 @@ namespace QuavoRo.ShopApi
             return cart;
         }
 
-        private static int Count(Cart cart)
+        /// <summary>
+        /// The items in the cart: the lines' quantities, where a line sold by weight counts as one.
+        /// </summary>
+        private int Count(Cart cart)
         {
-            return cart.Items.Count;
+            return cart.Items.Sum(i => Variant(i.VariantID).Product.StockSetting.StockType is StockType.kg or StockType.gram ? 1 : (int)i.Quantity);
+        }
+
+        /// <summary>
+        /// The quantity without trailing zeros (2.0 is kept as 2).
+        /// </summary>
+        private static decimal Plain(decimal quantity)
+        {
+            return quantity / 1.000000000000000000000000000000000m;
         }
 
         private void CheckQuantity(ProductRow product, ProductVariantDTO variant, decimal quantity)
@@ -608,11 +627,11 @@ namespace QuavoRo.ShopApi
             }
             if (row == null)
             {
-                cart.Items.Add(new CartItemRow { ID = NewID(), VariantID = variantID, Quantity = quantity, CustomFieldValues = customFieldValues });
+                cart.Items.Add(new CartItemRow { ID = NewID(), VariantID = variantID, Quantity = Plain(quantity), CustomFieldValues = customFieldValues });
             }
             else
             {
-                row.Quantity += quantity;
+                row.Quantity = Plain(row.Quantity + quantity);
             }
             return new CartResponse { CartToken = cart.Token, CartItemCount = Count(cart) };
         }
@@ -623,7 +642,7 @@ namespace QuavoRo.ShopApi
             var row = cart.Items.FirstOrDefault(i => i.ID == cartItemID) ?? throw new ApiError(ErrorCode.Generic, "Sepet satırı bulunamadı.");
             var (product, variant) = Variant(row.VariantID);
             CheckQuantity(product, variant, quantity);
-            row.Quantity = quantity;
+            row.Quantity = Plain(quantity);
             return new CartResponse { CartToken = cart.Token, CartItemCount = Count(cart) };
         }
 
@@ -675,7 +694,7 @@ namespace QuavoRo.ShopApi
                     StockSetting = product.StockSetting
                 });
             }
-            dto.CartItemCount = dto.Items.Count;
+            dto.CartItemCount = Count(cart);
             dto.SubTotal = dto.Items.Sum(i => i.Price * i.Quantity);
             var coupon = Data.Coupons.FirstOrDefault(c => c.CouponCode == cart.CouponCode);
             if (coupon != null && dto.SubTotal >= coupon.MinSubTotal)
@@ -761,8 +780,8 @@ namespace QuavoRo.ShopApi
             var today = DateTime.UtcNow.Date;
             return new AdditionalDeliveryInfoDTO
             {
-                UseAdditionalDeliveryInfo = Data.Store.Settings.UseAdditionalDeliveryInfo,
-                UseOrderGiftNote = Data.Store.Settings.UseAdditionalDeliveryInfo,
+                UseAdditionalDeliveryInfo = Data.AdditionalDeliveryInfo.UseAdditionalDeliveryInfo,
+                UseOrderGiftNote = Data.AdditionalDeliveryInfo.UseOrderGiftNote,
                 ShippingTimes = Data.ShippingTimes,
                 ShippingDays = Enumerable.Range(1, 31).Select(d => d.ToString(CultureInfo.InvariantCulture)).ToList(),
                 ShipppingMonts = Enumerable.Range(1, 12).Select(m => m.ToString(CultureInfo.InvariantCulture)).ToList(),

@@ -164,7 +164,7 @@ namespace QuavoRo.Tests
         [Fact]
         public void Checkout_from_the_cart_logs_in_picks_addresses_and_shipping_and_pays_on_the_redirect_page()
         {
-            using (var app = new AppSession())
+            using (var app = new AppSession(shop => shop.Data.Store.Settings.UseAdditionalDeliveryInfo = false))
             {
                 Tap("AddToCartLayout#3");
                 Tap("Sepetim");
@@ -199,11 +199,7 @@ namespace QuavoRo.Tests
         [Fact]
         public void Delivery_info_checks_the_date_and_the_time_slot_and_sends_them_with_the_gift_note()
         {
-            using (var app = new AppSession(shop =>
-            {
-                shop.Data.Store.Settings.UseAdditionalDeliveryInfo = true;
-                shop.Data.ShippingTimes.Insert(0, "23:00-00:00");
-            }))
+            using (var app = new AppSession(shop => shop.Data.ShippingTimes.Insert(0, "23:00-00:00")))
             {
                 Login();
                 Tap("AddToCartLayout#3");

@@ -155,7 +155,7 @@ namespace QuavoRo.Tests
                 Assert.Contains("[QuantityEntry: 2]", Tap("+"));
                 screen = Tap("Sepete Ekle");
                 Assert.Contains("page: HomePage", screen);
-                Assert.Contains("[Sepetim (1)]", screen);
+                Assert.Contains("[Sepetim (2)]", screen);
 
                 Tap("Basic Tişört");
                 Assert.Contains("Yumuşak pamuklu", Tap("Ürün Bilgisi"));
