@@ -379,21 +379,15 @@ namespace Android.Widget
     {
         public class ScrollEventArgs : EventArgs
         {
-            public ScrollEventArgs(AbsListView view, int firstVisibleItem, int visibleItemCount, int totalItemCount)
+            public ScrollEventArgs(int firstVisibleItem, int visibleItemCount)
             {
-                View = view;
                 FirstVisibleItem = firstVisibleItem;
                 VisibleItemCount = visibleItemCount;
-                TotalItemCount = totalItemCount;
             }
-
-            public AbsListView View { get; }
 
             public int FirstVisibleItem { get; }
 
             public int VisibleItemCount { get; }
-
-            public int TotalItemCount { get; }
         }
 
         public AbsListView(Context context) : base(context)
@@ -408,7 +402,7 @@ namespace Android.Widget
         public void ScrollToEnd()
         {
             var count = RawAdapter?.Count ?? 0;
-            Scroll?.Invoke(this, new ScrollEventArgs(this, Math.Max(0, count - 4), Math.Min(count, 4), count));
+            Scroll?.Invoke(this, new ScrollEventArgs(Math.Max(0, count - 4), Math.Min(count, 4)));
         }
     }
 

@@ -592,7 +592,7 @@ namespace QuavoRo.ShopApi
         }
 
         /// <summary>
-        /// The quantity without trailing zeros (2.0 is kept as 2).
+        /// The quantity without trailing zeros (2.0 reads 2).
         /// </summary>
         private static decimal Plain(decimal quantity)
         {
@@ -627,11 +627,11 @@ namespace QuavoRo.ShopApi
             }
             if (row == null)
             {
-                cart.Items.Add(new CartItemRow { ID = NewID(), VariantID = variantID, Quantity = Plain(quantity), CustomFieldValues = customFieldValues });
+                cart.Items.Add(new CartItemRow { ID = NewID(), VariantID = variantID, Quantity = quantity, CustomFieldValues = customFieldValues });
             }
             else
             {
-                row.Quantity = Plain(row.Quantity + quantity);
+                row.Quantity += quantity;
             }
             return new CartResponse { CartToken = cart.Token, CartItemCount = Count(cart) };
         }
@@ -642,7 +642,7 @@ namespace QuavoRo.ShopApi
             var row = cart.Items.FirstOrDefault(i => i.ID == cartItemID) ?? throw new ApiError(ErrorCode.Generic, "Sepet satırı bulunamadı.");
             var (product, variant) = Variant(row.VariantID);
             CheckQuantity(product, variant, quantity);
-            row.Quantity = Plain(quantity);
+            row.Quantity = quantity;
             return new CartResponse { CartToken = cart.Token, CartItemCount = Count(cart) };
         }
 
@@ -690,7 +690,7 @@ namespace QuavoRo.ShopApi
                     Image = product.Images.FirstOrDefault(),
                     Options = variant.Options,
                     Price = variant.Price,
-                    Quantity = row.Quantity,
+                    Quantity = Plain(row.Quantity),
                     StockSetting = product.StockSetting
                 });
             }

@@ -164,6 +164,8 @@ namespace AndroidHost
 
         public static Func<Activity, string, bool> NativeHold { get; set; }
 
+        public static Func<Activity, string, bool> NativeScroll { get; set; }
+
         public static Func<Activity, string, string, bool> NativeType { get; set; }
 
         public static Func<Activity, string, string, bool> NativePick { get; set; }
@@ -244,8 +246,6 @@ namespace AndroidHost
             Act("scroll", () => ActivityManager.Dialogs.Count == 0 && ActivityManager.Top != null
                 && (ActivityManager.Top == FormsHost.Activity ? FormsHost.Scroll(target) : NativeScroll != null && NativeScroll(ActivityManager.Top, target)));
         }
-
-        public static Func<Activity, string, bool> NativeScroll { get; set; }
 
         /// <summary>
         /// Holds a barcode (EAN-13 unless given) in front of the camera of the scanner on screen.
