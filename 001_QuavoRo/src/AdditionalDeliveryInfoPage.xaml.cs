@@ -308,8 +308,15 @@ namespace QuavoRo
                     return false;
                 }
 
-                // The picked day, month and year must form a real calendar date, and each must be
-                // numeric text, or this constructor or int.Parse throws.
+                // The picked day, month and year must each be numeric text, or int.Parse throws. A
+                // day past the end of the picked month is rejected before the date is built.
+                if (int.Parse(_shippingiDateDay) > DateTime.DaysInMonth(int.Parse(_shippingDateYear), int.Parse(_shippingDateMonth)))
+                {
+                    _messageDialog.Show(Lang.Get(LangKey.WARNING), string.Format(Lang.Get(LangKey.FIELD_IS_REQUIRED_FORMAT), Lang.Get(LangKey.DAY)), Lang.Get(LangKey.OK));
+
+                    return false;
+                }
+
                 DateTime date = new DateTime(int.Parse(_shippingDateYear), int.Parse(_shippingDateMonth), int.Parse(_shippingiDateDay));
 
                 // The slot's last five characters must be "HH:mm". For a slot ending in "16:30",

@@ -211,6 +211,9 @@ namespace QuavoRo.Tests
                 Dismiss(Tap("Ödemeye Geç"), "Teslimat Saati alanı zorunludur.");
                 Pick("ShippingTimePicker", "23:00-00:00");
                 Dismiss(Tap("Ödemeye Geç"), "Seçtiğiniz teslimat saati geçti.");
+                Pick("DayPicker", "31");
+                Pick("MonthPicker", "2");
+                Dismiss(Tap("Ödemeye Geç"), "Gün alanı zorunludur.");
                 var today = System.DateTime.UtcNow;
                 Pick("DayPicker", "1");
                 Pick("MonthPicker", "1");
