@@ -163,10 +163,16 @@ namespace QuavoRo
 
                     // A single address is preselected so the customer can continue without tapping
                     // it. With two or more, any earlier _selectedAddress is kept and matched by
-                    // ID, so it stays highlighted after a reload if it still exists.
+                    // ID if it still exists, so it stays highlighted after a reload; otherwise it
+                    // is cleared.
                     if (response.Data.Data.Count == 1)
                     {
                         _selectedAddress = response.Data.Data[0];
+                    }
+                    else if (_selectedAddress != null
+                        && !response.Data.Data.Exists(x => x.ID == _selectedAddress.ID))
+                    {
+                        _selectedAddress = null;
                     }
 
                     customerAddresses = response.Data.Data;
