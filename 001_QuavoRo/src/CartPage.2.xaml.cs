@@ -120,7 +120,7 @@ namespace QuavoRo
                 HorizontalOptions = LayoutOptions.Center
             };
             AbsoluteLayout.SetLayoutBounds(EmptyCartImage, new Rectangle(0.5, 0.5, 100, 100));
-            AbsoluteLayout.SetLayoutFlags(EmptyCartImage, AbsoluteLayoutFlags.All);
+            AbsoluteLayout.SetLayoutFlags(EmptyCartImage, AbsoluteLayoutFlags.PositionProportional);
             emptyCartImageContainer.Children.Add(EmptyCartImage);
             emptyCartImageLayout.Children.Add(emptyCartImageContainer);
             EmptyCartLayout.Children.Add(emptyCartImageLayout);
