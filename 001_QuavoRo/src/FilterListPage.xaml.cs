@@ -43,8 +43,8 @@ namespace QuavoRo
             this._shopService = shopService;
             this._sessionService = sessionService;
 
-            // Holds the session's list itself, so SetSelectedFilter writes chosen values straight
-            // into Store.Filters objects.
+            // Store is read afresh from the session's saved JSON, so this list is a copy and values
+            // chosen here stay out of the session.
             this._filterList = this._sessionService.Store.Filters;
 
 			this._previousFilterListString = previousFilters;
@@ -117,7 +117,7 @@ namespace QuavoRo
 					// again, so the merged value is already in _filterList when the list is
 					// rebuilt.
 					this._selectedFilter = this._jsonHelper.DeserializeObject<FilterDTO>(filterSelectedValues);
-					this._filterList = this.SetSelectedFilter(this._filterList, this._selectedFilter);
+					selectedFilter.Value = this._selectedFilter.Value;
 				};
 
 				this.Navigation.PushAsync(filterValueListPage);
@@ -177,8 +177,7 @@ namespace QuavoRo
 		public void OnCleanLayoutTabbed(object sender, EventArgs e)
 		{
 			this._previousFilterListString = "";
-			// Restores the session list, which may still carry values written by
-			// SetSelectedFilter.
+			// Restores a fresh copy of the session list, without values chosen on this page.
 			this._filterList = this._sessionService.Store.Filters;
 			this.SetListViewValues();
 		}
