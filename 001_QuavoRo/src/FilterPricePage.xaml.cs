@@ -44,10 +44,14 @@ namespace QuavoRo
             }//end if
 
             // Value holds a nested JSON string of min/max prices; when it is blank
-            // _filterPriceValue stays null and InitializeViewControls will throw on it.
+            // _filterPriceValue starts out empty.
             if (!string.IsNullOrWhiteSpace(_priceFilter.Value))
             {
                 _filterPriceValue = _jsonHelper.DeserializeObject<FilterPriceValueDTO>(_priceFilter.Value);
+            }
+            else
+            {
+                _filterPriceValue = new FilterPriceValueDTO();
             }//end if
 
             ViewDidLoad();
@@ -155,12 +159,16 @@ namespace QuavoRo
 
         /// <summary>
         /// Parses with the current culture, so "12,5" and "12.5" read differently by locale;
-        /// non-numeric text such as "-" throws FormatException.
+        /// non-numeric text such as "-" is treated as an invalid pair.
         /// </summary>
         private Boolean ComparePrice()
         {
-            decimal _minPrice = Convert.ToDecimal(MinPriceEntry.Text);
-            decimal _maxPrice = Convert.ToDecimal(MaxPriceEntry.Text);
+            decimal _minPrice;
+            decimal _maxPrice;
+            if (!decimal.TryParse(MinPriceEntry.Text, out _minPrice) || !decimal.TryParse(MaxPriceEntry.Text, out _maxPrice))
+            {
+                return false;
+            }
 
             if (_maxPrice > _minPrice)
             {

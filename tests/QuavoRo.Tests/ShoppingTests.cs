@@ -112,6 +112,9 @@ namespace QuavoRo.Tests
                 Type("MaxPriceEntry", "300");
                 Assert.Contains("dialog: Uyarı: En çok fiyat en az fiyattan büyük olmalıdır.", Tap("Uygula"));
                 Tap("Tamam");
+                Type("MaxPriceEntry", "-");
+                Assert.Contains("dialog: Uyarı: En çok fiyat en az fiyattan büyük olmalıdır.", Tap("Uygula"));
+                Tap("Tamam");
                 Type("MaxPriceEntry", "500");
                 Tap("Uygula");
                 screen = Tap("Ürünleri Göster");
