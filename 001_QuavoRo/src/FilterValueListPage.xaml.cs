@@ -138,9 +138,9 @@ namespace QuavoRo
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                // An empty list leaves the previous rows on screen. A null list throws here, which
-                // happens when the filter Value is empty on first appearance.
-                if (filterValues.Count > 0)
+                // An empty list leaves the previous rows on screen. A null list, which happens when
+                // the filter Value is empty on first appearance, is treated the same way.
+                if (filterValues != null && filterValues.Count > 0)
                 {
                     // ItemsSource is cleared first so that assigning the same list instance again
                     // makes the view rebind and show the changed Selected flags.
