@@ -154,6 +154,10 @@ namespace QuavoRo
             {
                 this.BrandLabel.Text = _product.Brand.Name;
             }
+            else
+            {
+                this.BrandLabel.Text = string.Empty;
+            }
 
             this.NameLabel.Text = _product.Name;
             this.PriceLabel.Text = Helpers.CurrencyHelper.GetFormatted(_product.Price);
