@@ -268,6 +268,7 @@ namespace QuavoRo
             {
                 _userPosition = new Position(location.Latitude, location.Longitude);
                 LocationMap.IsShowingUser = true;
+                MoveToRegion();
             }
         }
         
