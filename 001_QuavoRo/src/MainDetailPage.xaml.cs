@@ -72,7 +72,13 @@ namespace QuavoRo
 			{
 				// Switches to the first tab before sending, so the category view that receives the
 				// message is the one on screen.
-				MainTabbedPage.Instance.CurrentPage = MainTabbedPage.Instance.Children[0];
+				MainTabbedPage tabbedPage = this.Detail as MainTabbedPage;
+				if (tabbedPage == null)
+				{
+					tabbedPage = new MainTabbedPage((string)null);
+					this.Detail = tabbedPage;
+				}
+				tabbedPage.CurrentPage = tabbedPage.Children[0];
 				SendCategory(item.Category);
 
 				// Clearing the selection lets the same item be tapped again; otherwise
