@@ -170,6 +170,11 @@ namespace QuavoRo
                         {
                             _waitingDialog.Hide();
                             
+                            if (IsCancelled == true)
+                            {
+                                return;
+                            }
+                            
                             IsCancelled = false;
                             
                             CheckPaymentResult();
