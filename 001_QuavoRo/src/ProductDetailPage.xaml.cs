@@ -144,9 +144,6 @@ namespace QuavoRo
             if (_productImageList.Count > 0)
             {
                 ProductImagesListView.ItemsSource = _productImageList;
-                ProductImagesListView.WidthRequest = ProductDetailMainLayout.Width;
-                ProductImagesListView.HeightRequest = ProductDetailMainLayout.Width * (double)_sessionService.Store.Settings.ImageAspectRatio;
-                
             }
             else
             {
@@ -157,9 +154,24 @@ namespace QuavoRo
                         LargeUrl = ImageSource.FromResource(ImageResourcePath.GetImageResourcePath("default_image_icon.png"))
                     }
                 };
-                ProductImagesListView.WidthRequest = ProductDetailMainLayout.Width;
-                ProductImagesListView.HeightRequest = ProductDetailMainLayout.Width / 2;
             }
+
+            SizeProductImagesListView();
+            ProductDetailMainLayout.SizeChanged += (s, e) => SizeProductImagesListView();
+        }
+
+        private void SizeProductImagesListView()
+        {
+            var width = ProductDetailMainLayout.Width;
+            if (width <= 0)
+            {
+                return;
+            }
+
+            ProductImagesListView.WidthRequest = width;
+            ProductImagesListView.HeightRequest = _productImageList.Count > 0
+                ? width * (double)_sessionService.Store.Settings.ImageAspectRatio
+                : width / 2;
         }
 
         public void InitializeStockTypeControls()
@@ -447,12 +459,13 @@ namespace QuavoRo
 
                 // The comma text is first checked with the current culture, then converted in the
                 // invariant culture after turning commas into dots. For example, "1,5" becomes
-                // 1.5.
+                // 1.5. Text that would then hold more than one dot keeps the current-culture value.
                 if (QuantityEntry.Text.Contains(","))
                 {
                     if (decimal.TryParse(QuantityEntry.Text, out quantity))
                     {
-                        _quantity = Convert.ToDecimal(QuantityEntry.Text.Replace(",","."),CultureInfo.InvariantCulture);
+                        var normalized = QuantityEntry.Text.Replace(",",".");
+                        _quantity = normalized.Count(c => c == '.') > 1 ? quantity : Convert.ToDecimal(normalized,CultureInfo.InvariantCulture);
                         return true;
                     }
 
