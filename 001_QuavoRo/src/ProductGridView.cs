@@ -137,6 +137,10 @@ namespace QuavoRo
             {
                 BrandLabel.Text = _product.Brand.Name;
             }
+            else
+            {
+                BrandLabel.Text = string.Empty;
+            }
             //NameLabel
             NameLabel.Text = _product.Name;
             // PriceLabel
