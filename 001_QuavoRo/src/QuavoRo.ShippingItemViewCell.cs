@@ -25,6 +25,7 @@ namespace QuavoRo {
                     this.ShippingCostLabel.IsVisible = false;
                 }
                 else {
+                    this.ShippingCostLabel.IsVisible = true;
                     // A zero cost shows the localized free text, not a formatted zero amount.
                     if ((model.Cost == 0)) {
                         this.ShippingCostLabel.Text = QuavoRo.UI.Lang.Get(QuavoRo.UI.LangKey.SHIPPING_FREE);
