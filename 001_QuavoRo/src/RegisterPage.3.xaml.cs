@@ -21,6 +21,8 @@ namespace QuavoRo
 
         public RegisterPage(bool hideBackHome = false)
         {
+            InitializeComponent();
+
             if (hideBackHome)
             {
                 Title = Lang.Get(LangKey.REGISTER_TITLE);
@@ -151,7 +153,7 @@ namespace QuavoRo
             if (((Picker)sender).SelectedIndex > 0)
             {
                 ((Picker)sender).Style = LayoutStyle.Theme.Input.TextPickerStyleWhite;
-                SelectedGenderPickerTitle.Text = ((Picker)sender).SelectedItem as string;
+                SelectedGenderPickerTitle.Text = ((Picker)sender).Items[((Picker)sender).SelectedIndex];
             }
             else
             {
