@@ -169,16 +169,13 @@ namespace QuavoRo
             }
             else if (!ValidationHelper.IsValidEmail(EmailEntry.Text.Trim().ToString()))
             {
-                // For this store ID an e-mail that fails the format check is accepted, and this
-                // returns true at once, so the phone, terms and privacy policy checks below are
-                // never run for it.
-                if (_storeService.StoreID == USA)
+                // For this store ID an e-mail that fails the format check is accepted, and the
+                // phone, terms and privacy policy checks below still run for it.
+                if (_storeService.StoreID != USA)
                 {
-                    return true;
+                    _messageDialog.Show(Lang.Get(LangKey.WARNING), Lang.Get(LangKey.EMAIL_IS_NOT_VALID), Lang.Get(LangKey.OK));
+                    return false;
                 }
-                
-                _messageDialog.Show(Lang.Get(LangKey.WARNING), Lang.Get(LangKey.EMAIL_IS_NOT_VALID), Lang.Get(LangKey.OK));
-                return false;
             }
 
             // The phone is required only when the store setting says so, matching the placeholder
