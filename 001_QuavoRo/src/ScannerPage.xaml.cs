@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using ZXing;
 using ZXing.Mobile;
 using QuavoRo.Services;
@@ -18,6 +19,7 @@ namespace QuavoRo
     {
         private ZXingScannerView zXingScannerView;
         private ZXingDefaultOverlay zXingDefaultOverlay;
+        private int scanHandled;
 
         /// <summary>
         /// Constructor.
@@ -37,6 +39,7 @@ namespace QuavoRo
                 ScannerGrid.Children.Clear();
                 zXingScannerView = null;
                 zXingDefaultOverlay = null;
+                scanHandled = 0;
 
                 zXingScannerView = new ZXingScannerView();
                 zXingScannerView.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -78,8 +81,10 @@ namespace QuavoRo
 
         private void ZxingScannerView_OnScanResult(Result result)
         {
-            // Scanning stops before the main-thread work is queued, so no further results arrive
-            // while the page is being torn down.
+            // Only the first result is handled; scanning stops before the main-thread work is
+            // queued, and any later results are ignored while the page is being torn down.
+            if (Interlocked.Exchange(ref scanHandled, 1) == 1)
+                return;
             zXingScannerView.IsScanning = false;
             Device.BeginInvokeOnMainThread(() =>
             {
