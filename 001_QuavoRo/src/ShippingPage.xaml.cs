@@ -142,6 +142,8 @@ namespace QuavoRo
 		}
 		void ShippingListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
 		{
+			if (e.SelectedItem == null)
+				return;
 			_selectedShippingMethod = (ShippingMethodDTO)e.SelectedItem;
 			// Only one item carries IsSelected, the one whose ID matches the tapped row.
 			shippingList.ForEach(x =>
