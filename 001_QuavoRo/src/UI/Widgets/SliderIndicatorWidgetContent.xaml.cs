@@ -19,6 +19,7 @@ namespace QuavoRo.UI.Widgets
         private DTO.SliderWidgetDTO _sliderWidget;
         private System.Timers.Timer _autoSlideTimer;
         private WidgetLinkNavigateHelper _navigateHelper;
+        private Xamarin.Forms.Page _hostPage;
         #endregion
 
         public SliderIndicatorWidgetContent(DTO.SliderWidgetDTO sliderWidget)
@@ -100,6 +101,51 @@ namespace QuavoRo.UI.Widgets
             {
                 _navigateHelper.Navigate(imageWidget.WidgetLink, this.Parent.Parent.Parent.Parent as Xamarin.Forms.Page);
             }
+        }
+
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+
+            if (_hostPage is not null)
+            {
+                _hostPage.Appearing -= HostPage_Appearing;
+                _hostPage.Disappearing -= HostPage_Disappearing;
+            }
+
+            _hostPage = null;
+            Element element = Parent;
+            while (element is not null && _hostPage is null)
+            {
+                _hostPage = element as Xamarin.Forms.Page;
+                element = element.Parent;
+            }
+
+            if (_hostPage is not null)
+            {
+                _hostPage.Appearing += HostPage_Appearing;
+                _hostPage.Disappearing += HostPage_Disappearing;
+            }
+
+            // The slide timer runs only while the widget is attached.
+            if (Parent is null)
+            {
+                _autoSlideTimer?.Stop();
+            }
+            else
+            {
+                _autoSlideTimer?.Start();
+            }
+        }
+
+        private void HostPage_Appearing(object sender, EventArgs e)
+        {
+            _autoSlideTimer?.Start();
+        }
+
+        private void HostPage_Disappearing(object sender, EventArgs e)
+        {
+            _autoSlideTimer?.Stop();
         }
         #endregion
 
