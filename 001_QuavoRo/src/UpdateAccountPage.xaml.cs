@@ -259,9 +259,8 @@ namespace QuavoRo
 
 			else
 			{
-				// A stored gender other than null, 1 or 2 matches no case, so _gender and the
-				// picker index keep their previous values, and the title below shows whatever was
-				// selected before.
+				// A stored gender other than null, 1 or 2 shows the "Select (optional)" entry and
+				// is sent back unchanged.
 				switch (selectedGender)
 				{
 					case 1:
@@ -271,6 +270,10 @@ namespace QuavoRo
 					case 2:
 						_gender = 2;
 						GenderPicker.SelectedIndex = 2;
+						break;
+					default:
+						GenderPicker.SelectedIndex = 0;
+						_gender = selectedGender;
 						break;
 				}
 			}
