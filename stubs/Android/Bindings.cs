@@ -15,6 +15,13 @@ namespace Square.Picasso
         public static Picasso With(Context context) => new Picasso();
 
         public RequestCreator Load(string path) => new RequestCreator(path);
+
+        /// <summary>
+        /// Loads finish at once here, so none is pending.
+        /// </summary>
+        public void CancelRequest(ImageView view)
+        {
+        }
     }
 
     public class RequestCreator : Java.Lang.Object

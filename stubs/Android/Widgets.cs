@@ -181,7 +181,7 @@ namespace Android.Widget
 
         public void SetImageDrawable(Drawable drawable)
         {
-            Source = "drawable";
+            Source = drawable == null ? null : "drawable";
         }
 
         public void SetColorFilter(Color color)

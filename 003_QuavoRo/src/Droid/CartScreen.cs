@@ -443,6 +443,7 @@ namespace QuavoRo.Droid
 	{
 		private Activity _activity;
 		private CartDTO _cart;
+		private Dictionary<View, CartItemCell> _cells = new Dictionary<View, CartItemCell>();
 
 		public CartAdapter(Activity activity, CartDTO cart) : base(activity)
 		{
@@ -464,11 +465,16 @@ namespace QuavoRo.Droid
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
 			var item = _cart.Items[position];
-			// A recycled convertView is reused when present, but a new CartItemCell wrapper is
-			// made for it each time.
-			var cell = new CartItemCell(convertView ?? 
-				_activity.LayoutInflater.Inflate(Resource.Layout.cart_item_cell, parent, false))
-                { Adapter = this };
+			// A recycled convertView is reused when present, together with the CartItemCell
+			// wrapper made for it.
+			var view = convertView ?? 
+				_activity.LayoutInflater.Inflate(Resource.Layout.cart_item_cell, parent, false);
+			CartItemCell cell;
+			if (!_cells.TryGetValue(view, out cell))
+			{
+				cell = new CartItemCell(view) { Adapter = this };
+				_cells[view] = cell;
+			}
 			cell.UpdateData(item);
 			return cell.View;
 		}
@@ -543,9 +549,13 @@ namespace QuavoRo.Droid
 
             if (cartItem.Image != null)
             {
-                // Only items with an image load one, so a recycled view keeps the previous row's
-                // picture when Image is null.
+                // Only items with an image load one; otherwise the image view is cleared below.
                 Square.Picasso.Picasso.With(View.Context).Load(cartItem.Image.SmallUrl).Into(_mainImageView);
+            }
+            else
+            {
+                Square.Picasso.Picasso.With(View.Context).CancelRequest(_mainImageView);
+                _mainImageView.SetImageDrawable(null);
             }
 
 			this._nameTextView.Text = cartItem.Name;
@@ -571,8 +581,9 @@ namespace QuavoRo.Droid
                 this._optionTextView.Visibility = ViewStates.Invisible;
             }
 
-			// Handlers are added on every UpdateData; on a recycled view they pile up, so one tap
-			// can fire several quantity changes.
+			// Handlers are removed before being added, so a reused cell keeps one of each.
+			this._plusButton.Click -= HandlePlusButtonClick;
+			this._minusButton.Click -= HandleMinusButtonClick;
 			this._plusButton.Click += HandlePlusButtonClick;
 			this._minusButton.Click += HandleMinusButtonClick;
 		}
