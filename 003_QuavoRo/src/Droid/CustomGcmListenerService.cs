@@ -65,7 +65,7 @@ namespace QuavoRo.Droid
             intent.PutExtra("pushNotification", JsonConvert.SerializeObject(pushNotification));
             // Request code 0 with OneShot means each new notification reuses the same
             // PendingIntent slot, and it can fire only once.
-            var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+            var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
             BuildNotification(this, message, pendingIntent, withSound);
         }
 
