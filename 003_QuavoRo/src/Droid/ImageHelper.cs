@@ -20,9 +20,9 @@ namespace QuavoRo.Droid
                 int finalWidth = maxWidth;
                 int finalHeight = maxHeight;
 
-                // When the box is wider than tall, the height is fixed: a 400x200 image in a
-                // 180x100 box becomes 200x100.
-                if (maxRatio > 1)
+                // When the box is wider in shape than the image, the height is fixed: a 400x200
+                // image in a 200x50 box becomes 100x50.
+                if (maxRatio > ratio)
                 {
                     finalWidth = (int)(maxHeight * ratio);
                 }
