@@ -38,6 +38,13 @@ namespace Java.Lang
             public override int GetHashCode() => Value?.GetHashCode() ?? 0;
         }
     }
+
+    public class SecurityException : Exception
+    {
+        public SecurityException(string message) : base(message)
+        {
+        }
+    }
 }
 
 namespace Android.Runtime

@@ -1,7 +1,7 @@
 // Stand-in for Google Play services (see Android.csproj), as a device that has them: the API
 // client connects, the fused location provider gives the device's fixed position once the user
-// allowed location (QUAVORO_DEVICE_LOCATION="latitude,longitude", else 41.0370,28.9850), and a
-// map records its markers and camera for the device screen.
+// allowed location (QUAVORO_DEVICE_LOCATION="latitude,longitude", else 41.0370,28.9850) and
+// refuses it, as Play services do, before that; a map records its markers and camera for the device screen.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -34,9 +34,23 @@ namespace Android.Gms.Common.Apis
 
         private readonly List<IConnectionCallbacks> _callbacks = new List<IConnectionCallbacks>();
 
+        public bool IsConnected { get; private set; }
+
         public void Connect()
         {
-            UiLoop.Post(() => _callbacks.ForEach(c => c.OnConnected(null)));
+            IsConnected = true;
+            UiLoop.Post(() =>
+            {
+                if (IsConnected)
+                {
+                    _callbacks.ForEach(c => c.OnConnected(null));
+                }
+            });
+        }
+
+        public void Disconnect()
+        {
+            IsConnected = false;
         }
 
         public class Builder : Java.Lang.Object
@@ -87,6 +101,8 @@ namespace Android.Gms.Location
         Android.Locations.Location GetLastLocation(GoogleApiClient client);
 
         void RequestLocationUpdates(GoogleApiClient client, LocationRequest request, ILocationListener listener);
+
+        void RemoveLocationUpdates(GoogleApiClient client, ILocationListener listener);
     }
 
     public static class LocationServices
@@ -98,25 +114,35 @@ namespace Android.Gms.Location
         private class FusedLocationProvider : IFusedLocationProviderApi
         {
             /// <summary>
-            /// The device's position; none before the user allowed location.
+            /// The device's position; refused before the user allowed location.
             /// </summary>
             public Android.Locations.Location GetLastLocation(GoogleApiClient client)
             {
                 if (ActivityManager.CheckPermission(Android.Manifest.Permission.AccessFineLocation) != Android.Content.PM.Permission.Granted)
                 {
-                    return null;
+                    throw new Java.Lang.SecurityException("Client must have ACCESS_FINE_LOCATION permission to request location.");
                 }
                 var position = Xamarin.Essentials.DeviceEvents.Position();
                 return new Android.Locations.Location(position.Latitude, position.Longitude);
             }
 
+            /// <summary>
+            /// One update, the device's position, while the client stays connected.
+            /// </summary>
             public void RequestLocationUpdates(GoogleApiClient client, LocationRequest request, ILocationListener listener)
             {
                 var location = GetLastLocation(client);
-                if (location != null)
+                UiLoop.Post(() =>
                 {
-                    UiLoop.Post(() => listener.OnLocationChanged(location));
-                }
+                    if (client.IsConnected)
+                    {
+                        listener.OnLocationChanged(location);
+                    }
+                });
+            }
+
+            public void RemoveLocationUpdates(GoogleApiClient client, ILocationListener listener)
+            {
             }
         }
     }

@@ -107,6 +107,17 @@ namespace QuavoRo.Droid
       }
       #endregion
       
+      protected override void OnPause()
+      {
+         if (_googleApiClient != null)
+         {
+            if (_googleApiClient.IsConnected)
+               LocationServices.FusedLocationApi.RemoveLocationUpdates(_googleApiClient, this);
+            _googleApiClient.Disconnect();
+         }
+         base.OnPause();
+      }
+      
       #region ViewController Lifecycle
       
       public void ViewDidLoad()
@@ -216,9 +227,12 @@ namespace QuavoRo.Droid
 
       public void OnConnected(Bundle connectionHint)
       {
-         // The last known position may be null when the device has none yet; then the camera is
-         // left alone.
-         Android.Locations.Location lastLocation = LocationServices.FusedLocationApi.GetLastLocation(_googleApiClient);
+         // The last known position may be null when the device has none yet or location is not
+         // allowed; then the camera is left alone.
+         Android.Locations.Location lastLocation = null;
+         if ((int) Android.OS.Build.VERSION.SdkInt < 23 || CheckSelfPermission(Android.Manifest.Permission.AccessFineLocation) == Android.Content.PM.Permission.Granted
+             || CheckSelfPermission(Android.Manifest.Permission.AccessCoarseLocation) == Android.Content.PM.Permission.Granted)
+            lastLocation = LocationServices.FusedLocationApi.GetLastLocation(_googleApiClient);
 
          if (lastLocation != null)
          {
@@ -281,7 +295,8 @@ namespace QuavoRo.Droid
 
                if (_location != null)
                {
-                  SetLocationMap();
+                  if (_googleMap != null)
+                     SetLocationMap();
                   UpdateViewControls();
                }
                else
