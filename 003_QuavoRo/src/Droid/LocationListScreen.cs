@@ -96,6 +96,17 @@ namespace QuavoRo.Droid
                 LoadList();
         }
 
+        protected override void OnPause()
+        {
+            if (_googleApiClient != null)
+            {
+                if (_googleApiClient.IsConnected)
+                    LocationServices.FusedLocationApi.RemoveLocationUpdates(_googleApiClient, this);
+                _googleApiClient.Disconnect();
+            }
+            base.OnPause();
+        }
+
         public void ViewDidLoad()
         {
 			Title = Lang.Get(LangKey.LOCATIONS);
@@ -129,9 +140,13 @@ namespace QuavoRo.Droid
 
 		public void OnConnected(Bundle connectionHint)
 		{
-			// The last known location can be null, for example when no fix exists yet. The list is
-			// then built when the first update or the server response arrives.
-			Location lastLocation = LocationServices.FusedLocationApi.GetLastLocation(_googleApiClient);
+			// The last known location can be null, for example when no fix exists yet or location
+			// is not allowed. The list is then built when the first update or the server response
+			// arrives.
+			Location lastLocation = null;
+			if ((int)Build.VERSION.SdkInt < 23 || CheckSelfPermission(Android.Manifest.Permission.AccessFineLocation) == Android.Content.PM.Permission.Granted
+				|| CheckSelfPermission(Android.Manifest.Permission.AccessCoarseLocation) == Android.Content.PM.Permission.Granted)
+				lastLocation = LocationServices.FusedLocationApi.GetLastLocation(_googleApiClient);
 			if (lastLocation != null)
 				UpdateLocationList(new Coordinate(lastLocation.Latitude, lastLocation.Longitude));
 
@@ -183,6 +198,7 @@ namespace QuavoRo.Droid
 					_googleMap.AddMarker(marker);
 				}
 				// The camera centres on the first location of the server list at zoom level 10.
+				if (_locations.Count > 0)
 				_googleMap.AnimateCamera(CameraUpdateFactory.NewLatLngZoom(new LatLng(_locations[0].Latitude,
 					_locations[0].Longitude), 10));
 				_googleMap.UiSettings.ZoomGesturesEnabled = true;
@@ -205,11 +221,11 @@ namespace QuavoRo.Droid
         /// </summary>
         public void UpdateLocationList(Coordinate userCoords)
 		{
-            if (userCoords == null)
+            if (userCoords == null && _locations.Count > 0)
                 userCoords = new Coordinate(_locations[0].Latitude, _locations[0].Longitude);
 
             // The camera follows the user at zoom 10 only when the map is already ready.
-            if (_googleMap != null)
+            if (_googleMap != null && userCoords != null)
 			    _googleMap.AnimateCamera(CameraUpdateFactory.NewLatLngZoom(new LatLng(userCoords.Latitude,
 				    userCoords.Longitude), 10));
 			// Before the server data arrive only the camera moves. The list is built on the next
@@ -221,6 +237,8 @@ namespace QuavoRo.Droid
 				locationAdapter.TableRowSelected      += HandleTableRowSelected;
 				_locationListView.Adapter = locationAdapter;
 				}
+			else
+				_lastUserCoords = userCoords;
 		}
 
 		private Coordinate _lastUserCoords;
@@ -292,6 +310,7 @@ namespace QuavoRo.Droid
                     var marker = new MarkerOptions().SetPosition(new LatLng(item.Latitude, item.Longitude)).SetTitle(item.Name);
                     _googleMap.AddMarker(marker);
                 }
+                if (_locations.Count > 0)
                 _googleMap.AnimateCamera(CameraUpdateFactory.NewLatLngZoom(new LatLng(_locations[0].Latitude,
                     _locations[0].Longitude), 10));
                 _googleMap.UiSettings.ZoomGesturesEnabled = true;
