@@ -68,7 +68,8 @@ namespace Android.Text
     public enum InputTypes
     {
         ClassText = 1,
-        ClassNumber = 2
+        ClassNumber = 2,
+        TextFlagMultiLine = 0x20000
     }
 }
 

@@ -63,9 +63,9 @@ namespace QuavoRo.Droid
         {
             _customField = customField;
             _titleTextView.Text = customField.Title;
-            // Only plain text input is set here; multi-line behaviour comes from the inflated
-            // layout.
-            _mainEditText.InputType = Android.Text.InputTypes.ClassText;
+            // Setting InputType replaces the layout's flags, so the multi-line flag is set with
+            // plain text input here.
+            _mainEditText.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagMultiLine;
         }
     }
 }
