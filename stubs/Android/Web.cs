@@ -4,6 +4,7 @@
 using System;
 using System.Net;
 using Android.Content;
+using Android.OS;
 using Android.Widget;
 using AndroidHost;
 
@@ -35,6 +36,10 @@ namespace Android.Webkit
         public virtual void OnReceivedError(WebView view, ClientError errorCode, string description, string failingUrl)
         {
         }
+    }
+
+    public class WebBackForwardList : Java.Lang.Object
+    {
     }
 
     public class WebView : FrameLayout
@@ -80,6 +85,26 @@ namespace Android.Webkit
             Url = baseUrl;
             WebPages.Show(this, baseUrl, data);
             UiLoop.Post(() => _client.OnPageFinished(this, baseUrl ?? "about:blank"));
+        }
+
+        /// <summary>
+        /// Keeps the page's address; RestoreState loads it again.
+        /// </summary>
+        public WebBackForwardList SaveState(Bundle outState)
+        {
+            outState.PutString("webView.url", Url);
+            return new WebBackForwardList();
+        }
+
+        public WebBackForwardList RestoreState(Bundle inState)
+        {
+            var url = inState.GetString("webView.url");
+            if (url == null)
+            {
+                return null;
+            }
+            LoadUrl(url);
+            return new WebBackForwardList();
         }
 
         public void OnPause()

@@ -95,11 +95,18 @@ namespace QuavoRo.Droid
             SetContentView(Resource.Layout.payment_redirect_screen);
 
             this.ViewDidLoad();
+
+            if (bundle != null)
+            {
+                this.WebPageRedirected = bundle.GetBoolean("webPageRedirected") && _mainWebView.RestoreState(bundle) != null;
+            }
         }
 
         protected override void OnSaveInstanceState(Bundle outState)
         {
             outState.PutString("checkoutResult", _jsonHelper.SerializeObject(_checkoutResult));
+            outState.PutBoolean("webPageRedirected", this.WebPageRedirected);
+            _mainWebView.SaveState(outState);
 
             base.OnSaveInstanceState(outState);
         }
