@@ -336,8 +336,8 @@ namespace QuavoRo.Droid
                             value = ((FileCustomFieldView)productCustomFieldView).CustomFieldValue;
                             break;
                     }
-                    // A required field that is empty stops the add. An optional empty field still
-                    // goes on to the RegEx check below, with its value possibly null.
+                    // A required field that is empty stops the add. An optional empty field
+                    // skips the RegEx check below.
                     if (customField.IsRequired && string.IsNullOrEmpty(value))
                     {
                         this._messageDialog.Show(this, Lang.Get(LangKey.WARNING), string.Format(Lang.Get(LangKey.CUSTOM_FIELD_REQUIRED_FORMAT), customField.Title), Lang.Get(LangKey.OK), () =>
@@ -351,7 +351,7 @@ namespace QuavoRo.Droid
                         });
                         return;
                     }
-                    if (!string.IsNullOrEmpty(customField.RegEx) && !Regex.IsMatch(value, customField.RegEx))
+                    if (!string.IsNullOrEmpty(value) && !string.IsNullOrEmpty(customField.RegEx) && !Regex.IsMatch(value, customField.RegEx))
                     {
                         this._messageDialog.Show(this, Lang.Get(LangKey.WARNING), string.Format(Lang.Get(LangKey.CUSTOM_FIELD_NOT_VALID_FORMAT), customField.Title), Lang.Get(LangKey.OK), () =>
                         {
@@ -622,7 +622,7 @@ namespace QuavoRo.Droid
                             items.Add(new ProductOptionViewItemDTO
                             {
                                 ValueName = productVariantOption.OptionValue,
-                                InStock = this._product.Variants.Any(x => x.Options.Any(o => o.OptionValue == productVariantOption.OptionValue) && (!x.StockEnabled || (x.StockEnabled && x.StockQuantity > 0)))
+                                InStock = this._product.Variants.Any(x => selectedOptions.All(so => x.Options.Any(o => o.OptionName == so.Key && o.OptionValue == so.Value)) && x.Options.Any(o => o.OptionName == productVariantOption.OptionName && o.OptionValue == productVariantOption.OptionValue) && (!x.StockEnabled || (x.StockEnabled && x.StockQuantity > 0)))
                             });
                         }
                     }
