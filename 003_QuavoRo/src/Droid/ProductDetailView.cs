@@ -96,20 +96,25 @@ namespace QuavoRo.Droid {
 						_quantityTextView.Text = "1";
 						Screen.Quantity = 1;
 					} else {
-						Screen.Quantity = int.Parse(_quantityTextView.Text);
+						int quantity;
+						if (int.TryParse(_quantityTextView.Text, out quantity)) {
+							Screen.Quantity = quantity;
+						} else {
+							_quantityTextView.Text = Screen.Quantity.ToString();
+						}
 					}
 				} else {
 					e.Handled = false;
 				}
 			};
 			_minusButton.Click += (sender, e) => {
-				if (Screen.Quantity != 1) {
+				if (Screen.Quantity > 1) {
 					Screen.Quantity--;
 					_quantityTextView.Text = Screen.Quantity.ToString();
 				}
 			};
 			_plusButton.Click += (sender, e) => {
-				if (Screen.Quantity != 20) {
+				if (Screen.Quantity < 20) {
 					Screen.Quantity++;
 					_quantityTextView.Text = Screen.Quantity.ToString();
 				}
