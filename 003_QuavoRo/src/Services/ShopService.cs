@@ -474,10 +474,10 @@ namespace QuavoRo.Services
             request.AddParameter("phone", phone);
             if (birthDate != null)
             {
-                // The birth date is converted to UTC and written in the sortable "s" pattern
-                // (yyyy-MM-ddTHH:mm:ss, no offset). A local midnight of 1990-05-01 at UTC+3 goes
-                // out as "1990-04-30T21:00:00", so the server sees the previous calendar day.
-                request.AddParameter("birthDate", birthDate.Value.ToUniversalTime().ToString("s"));
+                // The birth date is written as picked, without time zone conversion, in the
+                // sortable "s" pattern (yyyy-MM-ddTHH:mm:ss, no offset). A local midnight of
+                // 1990-05-01 goes out as "1990-05-01T00:00:00", keeping the calendar day.
+                request.AddParameter("birthDate", birthDate.Value.ToString("s"));
             }
             if (gender != null)
             {
@@ -502,9 +502,9 @@ namespace QuavoRo.Services
             request.AddParameter("phone", phone);
             if (birthDate != null)
             {
-                // Same UTC conversion and "s" format as UpdateProfile, so both endpoints receive
+                // Same unconverted "s" format as UpdateProfile, so both endpoints receive
                 // the date in one shape.
-                request.AddParameter("birthDate", birthDate.Value.ToUniversalTime().ToString("s"));
+                request.AddParameter("birthDate", birthDate.Value.ToString("s"));
             }
             if (gender != null)
             {
