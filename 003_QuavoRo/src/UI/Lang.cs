@@ -66,13 +66,17 @@ namespace QuavoRo.UI
 
 		/// <summary>
 		/// Looks up the enum name under the thread culture's two-letter code, e.g. "de-DE" gives
-		/// "de". Single throws if that language has no entry or more than one.
+		/// "de". Throws if that language has more than one entry; with none, "MISSING_LANG" is returned.
 		/// </summary>
 		public static string Get(LangKey textKey)
 		{
 			var cultureInfo = System.Threading.Thread.CurrentThread.CurrentCulture;
 			if (LanguageDict.ContainsKey(textKey.ToString()))
-				return LanguageDict[textKey.ToString()].Single(x => x.Language == cultureInfo.TwoLetterISOLanguageName).Value;
+			{
+				var entry = LanguageDict[textKey.ToString()].SingleOrDefault(x => x.Language == cultureInfo.TwoLetterISOLanguageName);
+				if (entry != null)
+					return entry.Value;
+			}
 
 			return "MISSING_LANG";
 		}
