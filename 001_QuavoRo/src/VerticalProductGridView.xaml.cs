@@ -151,6 +151,10 @@ namespace QuavoRo
             {
                 BrandLabel.Text = _product.Brand.Name;
             }
+            else
+            {
+                BrandLabel.Text = string.Empty;
+            }
 
             /* NAME */
             NameLabel.Text = _product.Name;
