@@ -332,6 +332,7 @@ namespace QuavoRo
                 {
                     _userPosition = new Position(location.Latitude, location.Longitude);
                     LocationMap.IsShowingUser = true;
+                    MoveToRegion();
                     return;
                 }
 
@@ -344,6 +345,7 @@ namespace QuavoRo
                 {
                     _userPosition = new Position(location.Latitude, location.Longitude);
                     LocationMap.IsShowingUser = true;
+                    MoveToRegion();
                     return;
                 }
             }
