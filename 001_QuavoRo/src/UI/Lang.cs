@@ -110,9 +110,10 @@ namespace QuavoRo.UI
                 // Uses the thread culture, so InitializeISOCode must run first; "tr-TR" still
                 // matches as "tr".
                 var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-                // Single throws when the language has no entry or more than one.
-                var text = LanguageDict[textKey.ToString()].Single(x => x.Language == culture.TwoLetterISOLanguageName).Value;
-                return text;
+                // SingleOrDefault throws when the language has more than one entry; with none, the
+                // marker below is returned.
+                var text = LanguageDict[textKey.ToString()].SingleOrDefault(x => x.Language == culture.TwoLetterISOLanguageName)?.Value;
+                return text ?? "MISSING_LANG";
             }
             else
             {
