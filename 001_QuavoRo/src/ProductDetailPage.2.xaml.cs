@@ -337,12 +337,12 @@ namespace QuavoRo
                         {
                             if (optionValues.Where(x => x.ValueName == productVariantOption.OptionValue).Count() == 0)
                             {
-                                // InStock is true if any variant has this value under any option
-                                // name and has stock, or does not track stock.
+                                // InStock is true if a variant with every selected pair and this
+                                // value under this option has stock, or does not track stock.
                                 optionValues.Add(new ProductOptionViewCell.ProductOptionCellItemDTO
                                 {
                                     ValueName = productVariantOption.OptionValue,
-                                    InStock = _product.Variants.Any(x => x.Options.Any(o => o.OptionValue == productVariantOption.OptionValue) &&
+                                    InStock = _product.Variants.Any(x => selectedOptions.All(so => x.Options.Any(o => o.OptionName == so.Key && o.OptionValue == so.Value)) && x.Options.Any(o => o.OptionName == productVariantOption.OptionName && o.OptionValue == productVariantOption.OptionValue) &&
                                     ((x.StockEnabled && x.StockQuantity > 0) || (!x.StockEnabled)))
                                 });
                             }

@@ -279,7 +279,7 @@ namespace QuavoRo.Tests
                 Login();
                 Tap("Basic Tişört");
                 Pick("OptionPicker", "Kırmızı");
-                var screen = Pick("OptionPicker#2", "M");
+                var screen = Pick("OptionPicker#2", "M stokta yok.");
                 Assert.Contains("AddToCartLabel: Gelince Haber Ver", screen);
                 Assert.Contains("dialog: Bilgi: Basic Tişört stoğa girdiğinde ayse@example.com adresine haber vereceğiz.", Tap("Gelince Haber Ver"));
             }
