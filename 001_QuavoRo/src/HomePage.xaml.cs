@@ -224,13 +224,13 @@ namespace QuavoRo
                             // multi-item slider.
                             if (item.SliderWidget.VisibleElement != Convert.ToDecimal(1))
                             {
-                                GenericSliderWidgetContent si = new GenericSliderWidgetContent(item.SliderWidget);
-                                MainStackLayout.Children.Add(si);
+                                GenericSliderWidgetContent genericSliderWidget = new GenericSliderWidgetContent(item.SliderWidget);
+                                MainStackLayout.Children.Add(genericSliderWidget);
                             }
                             else
                             {
-                                SliderIndicatorWidgetContent sum = new SliderIndicatorWidgetContent(item.SliderWidget);
-                                MainStackLayout.Children.Add(sum);
+                                SliderIndicatorWidgetContent sliderIndicatorWidget = new SliderIndicatorWidgetContent(item.SliderWidget);
+                                MainStackLayout.Children.Add(sliderIndicatorWidget);
                             }
                         }
                         break;

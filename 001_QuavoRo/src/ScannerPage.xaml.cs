@@ -67,14 +67,14 @@ namespace QuavoRo
                 zXingDefaultOverlay.TopText = Lang.Get(LangKey.PHONE_HOLD_UP);
                 zXingDefaultOverlay.BottomText = Lang.Get(LangKey.AUTO_SCAN);
                 zXingDefaultOverlay.ShowFlashButton = true;
-                zXingDefaultOverlay.FlashButtonClicked += (sender, e) => ZwingOverlay_FlashButtonClicked(sender, e);
+                zXingDefaultOverlay.FlashButtonClicked += (sender, e) => ZXingOverlay_FlashButtonClicked(sender, e);
 
                 ScannerGrid.Children.Add(zXingScannerView);
                 ScannerGrid.Children.Add(zXingDefaultOverlay);
             }
         }
 
-        private void ZwingOverlay_FlashButtonClicked(Button sender, EventArgs e)
+        private void ZXingOverlay_FlashButtonClicked(Button sender, EventArgs e)
         {
             zXingScannerView.IsTorchOn = !zXingScannerView.IsTorchOn;
         }

@@ -9,7 +9,6 @@ using System.Globalization;
 using Unity.Resolution;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PR = QuavoRo.UI.Lang;
 
 namespace QuavoRo
 {
@@ -114,7 +113,7 @@ namespace QuavoRo
             if (_product.IsOutOfStock && SessionService.Store.Settings.ShowOutStockProductLabel)
             {
                 OutOfStockFrame.Opacity = 1;
-                OutOfStockLabel.Text = PR.Get(LangKey.SOLD_OUT);
+                OutOfStockLabel.Text = Lang.Get(LangKey.SOLD_OUT);
             }
             else
             {
@@ -163,18 +162,18 @@ namespace QuavoRo
             PriceLabel.Text = CurrencyHelper.GetFormatted(_product.Price);
             if (!SessionService.Store.TaxIncluded)
             {
-                VatLabel.Text = PR.Get(LangKey.PLUS_VAT);
+                VatLabel.Text = Lang.Get(LangKey.PLUS_VAT);
             }
 
             if (SessionService.Store.Settings.ShowAddToCartInProductList)
             {
                 if (_product.IsOutOfStock)
                 {
-                    AddToCartLabel.Text = PR.Get(LangKey.REVIEW);
+                    AddToCartLabel.Text = Lang.Get(LangKey.REVIEW);
                 }
                 else
                 {
-                    AddToCartLabel.Text = PR.Get(LangKey.ADD_TO_CART_ACTION);
+                    AddToCartLabel.Text = Lang.Get(LangKey.ADD_TO_CART_ACTION);
                 }
                 // The tile grows from its XAML height of 285 (rows 200+25+30+30) to 340 to make
                 // room for the 55-high add-to-cart row set below.
@@ -201,7 +200,7 @@ namespace QuavoRo
             }
 
             var customFields = new List<CartCustomFieldValueDTO>();
-            WaitingDialog.Show(Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent, PR.Get(LangKey.PROCESSING));
+            WaitingDialog.Show(Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent, Lang.Get(LangKey.PROCESSING));
 
             // The _sessionService field is already filled here because InitializeViewControls
             // always reads SessionService.Store.
