@@ -303,7 +303,7 @@ namespace QuavoRo.Droid
                     // 6001 is the request code; OnActivityResult below checks the result code for
                     // the same value, so ExternalCheckoutScreen must return 6001 as its result
                     // code.
-                    StartActivityForResult(intent, 6001);
+                    StartActivityForResult(intent, (int)ActivityResultCode.ExternalCheckout);
                 }
                 else
                 {
@@ -411,7 +411,7 @@ namespace QuavoRo.Droid
             base.OnActivityResult(requestCode, resultCode, data);
             
             // The result code, not the request code, is compared with 6001 here.
-            if ((int)resultCode == 6001)
+            if ((int)resultCode == (int)ActivityResultCode.ExternalCheckout)
             {
                 if (data.GetBooleanExtra(ExternalCheckoutScreen.ExternalCheckoutExtraIsSuccessName, false))
                 {

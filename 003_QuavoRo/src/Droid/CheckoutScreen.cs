@@ -358,7 +358,7 @@ namespace QuavoRo.Droid
                     {
                         var paymentRedirectIntent = new Intent(this, typeof(PaymentRedirectScreen));
                         paymentRedirectIntent.PutExtra("checkoutResult", _jsonHelper.SerializeObject(response.Data.Data));
-                        this.StartActivityForResult(paymentRedirectIntent, 5001);
+                        this.StartActivityForResult(paymentRedirectIntent, (int)ActivityResultCode.PaymentRedirect);
                     }
                     else
                     {
@@ -439,7 +439,7 @@ namespace QuavoRo.Droid
 
             // The value compared with resultCode matches the request code used when starting
             // PaymentRedirectScreen.
-            if ((int)resultCode == 5001) // payment redirect result
+            if ((int)resultCode == (int)ActivityResultCode.PaymentRedirect)
             {
                 var isSuccess = data.GetBooleanExtra(PaymentRedirectScreen.PaymentRedirectExtraIsSuccessName, false);
                 // The redirect screen returns the checkout result, whose OrderID and

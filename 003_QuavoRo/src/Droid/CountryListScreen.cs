@@ -115,7 +115,7 @@ namespace QuavoRo.Droid
         {
             var backIntent = new Intent();
             backIntent.PutExtra (CountryExtraName, _jsonHelper.SerializeObject ((CountryDTO)data));
-            SetResult((Result)2000, backIntent);
+            SetResult((Result)ActivityResultCode.Country, backIntent);
             Finish();
         }
         #endregion

@@ -133,7 +133,7 @@ namespace QuavoRo.Droid
             var intent = new Intent();
             intent.PutExtra(ExternalCheckoutExtraIsSuccessName, !_isCancelled);
             // The result code is always 6001, and success or failure travels only in the extra.
-            this.SetResult((Result)6001, intent);
+            this.SetResult((Result)ActivityResultCode.ExternalCheckout, intent);
             this.Finish();
         }
 

@@ -28,7 +28,7 @@ namespace QuavoRo.Droid
         public static string PaymentRedirectExtraIsSuccessName = "PaymentRedirectExtraIsSuccessName";
         public static string PaymentRedirectExtraCheckoutResultName = "PaymentRedirectExtraCheckoutResultName";
 
-        private const int PaymentRedirectResultCode = 5001;
+        private const int PaymentRedirectResultCode = (int)ActivityResultCode.PaymentRedirect;
 
         protected bool IsCancelled
         {

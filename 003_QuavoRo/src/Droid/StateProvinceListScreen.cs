@@ -159,7 +159,7 @@ namespace QuavoRo.Droid
 			resultIntent.PutExtra(StateProvinceExtraName, _jsonHelper.SerializeObject(item));
 			// The calling screen must check for result code 2001 and read the state/province as
 			// JSON under StateProvinceExtraName.
-			SetResult((Result)2001, resultIntent);
+			SetResult((Result)ActivityResultCode.StateProvince, resultIntent);
 			Finish ();
 		}
 		#endregion
