@@ -58,8 +58,7 @@ namespace QuavoRo
 
         public void ViewDidLoad()
         {
-            // The new instance is discarded at once; _filter aliases _selectedFilter from here on.
-            _filter = new FilterDTO();
+            // _filter aliases _selectedFilter from here on.
             _filter = _selectedFilter;
                         
             this.BackgroundColor = Color.FromHex(_sessionService.Store.Theme.BackgroundColor);

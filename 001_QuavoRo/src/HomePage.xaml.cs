@@ -222,7 +222,7 @@ namespace QuavoRo
                             // A slider showing exactly one element at a time gets the indicator
                             // slider; any other count, fractional ones included, gets the generic
                             // multi-item slider.
-                            if (item.SliderWidget.VisibleElement != Convert.ToDecimal(1))
+                            if (item.SliderWidget.VisibleElement != 1)
                             {
                                 GenericSliderWidgetContent genericSliderWidget = new GenericSliderWidgetContent(item.SliderWidget);
                                 MainStackLayout.Children.Add(genericSliderWidget);

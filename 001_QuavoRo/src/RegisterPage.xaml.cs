@@ -167,7 +167,7 @@ namespace QuavoRo
                 _messageDialog.Show(Lang.Get(LangKey.WARNING), string.Format(Lang.Get(LangKey.FIELD_IS_REQUIRED_FORMAT), Lang.Get(LangKey.EMAIL)), Lang.Get(LangKey.OK));
                 return false;
             }
-            else if (!ValidationHelper.IsValidEmail(EmailEntry.Text.Trim().ToString()))
+            else if (!ValidationHelper.IsValidEmail(EmailEntry.Text.Trim()))
             {
                 // For this store ID an e-mail that fails the format check is accepted, and the
                 // phone, terms and privacy policy checks below still run for it.
