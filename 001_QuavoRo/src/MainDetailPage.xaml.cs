@@ -75,7 +75,7 @@ namespace QuavoRo
 				MainTabbedPage tabbedPage = this.Detail as MainTabbedPage;
 				if (tabbedPage == null)
 				{
-					tabbedPage = new MainTabbedPage((string)null);
+					tabbedPage = new MainTabbedPage();
 					this.Detail = tabbedPage;
 				}
 				tabbedPage.CurrentPage = tabbedPage.Children[0];

@@ -1,7 +1,8 @@
 // Stand-in for Google Play services (see Android.csproj), as a device that has them: the API
 // client connects, the fused location provider gives the device's fixed position once the user
 // allowed location (QUAVORO_DEVICE_LOCATION="latitude,longitude", else 41.0370,28.9850) and
-// refuses it, as Play services do, before that; a map records its markers and camera for the device screen.
+// refuses it, as Play services do, before that; a map records its markers and camera for the
+// device screen.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
