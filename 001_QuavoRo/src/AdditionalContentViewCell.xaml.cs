@@ -19,14 +19,16 @@ namespace QuavoRo
 		private ISessionService _sessionService;
 
 		ProductAdditionalContentDTO _productAdditionalContent;
+		string _productID;
 
-		public AdditionalContentViewCell (ProductAdditionalContentDTO productAdditionalContent)
+		public AdditionalContentViewCell (ProductAdditionalContentDTO productAdditionalContent, string productID)
 		{
 			InitializeComponent ();
 
 			_sessionService = Container.Resolve<ISessionService>();
 
 			_productAdditionalContent = productAdditionalContent;
+			_productID = productID;
             InitializeViewControls();
         }
 
@@ -47,12 +49,12 @@ namespace QuavoRo
             {
 				// The override name must match the page constructor's parameter name, or Unity
 				// cannot pass in the content.
-				ProductAdditionalContentPage page = Container.Resolve<ProductAdditionalContentPage>(new ParameterOverride("productAdditionalContent", _productAdditionalContent));
+				ProductAdditionalContentPage page = Container.Resolve<ProductAdditionalContentPage>(new ParameterOverride("productAdditionalContent", _productAdditionalContent), new ParameterOverride("productID", _productID));
 				Navigation.PushAsync(page);
             }
             else
             {
-				ProductAdditionalDroidContentPage page = Container.Resolve<ProductAdditionalDroidContentPage>(new ParameterOverride("productAdditionalContent", _productAdditionalContent));
+				ProductAdditionalDroidContentPage page = Container.Resolve<ProductAdditionalDroidContentPage>(new ParameterOverride("productAdditionalContent", _productAdditionalContent), new ParameterOverride("productID", _productID));
 				Navigation.PushAsync(page);
             }
            

@@ -24,12 +24,14 @@ namespace QuavoRo {
       IWaitingDialog waitingDialog, 
       ShopService shopService, 
       ISessionService sessionService, 
-      ProductAdditionalContentDTO productAdditionalContent) {
+      ProductAdditionalContentDTO productAdditionalContent,
+      string productID) {
       InitializeComponent();
       _waitingDialog = waitingDialog;
       _shopService = shopService;
       _sessionService = sessionService;
       _additionalContent = productAdditionalContent;
+      _productID = productID;
       // Must follow the assignments: it reads the content DTO and creates the web view that
       // OnAppearing uses.
       ViewDidLoad();

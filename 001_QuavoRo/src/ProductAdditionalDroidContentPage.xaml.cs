@@ -20,7 +20,7 @@ namespace QuavoRo
         WebView _webView;
         
 		public ProductAdditionalDroidContentPage (IWaitingDialog waitingDialog, ShopService shopService, ISessionService sessionService,
-                                                  ProductAdditionalContentDTO productAdditionalContent)
+                                                  ProductAdditionalContentDTO productAdditionalContent, string productID)
 		{
             // Must run before anything touches CookieWebView, because the XAML-named control is
             // only created here.
@@ -29,6 +29,7 @@ namespace QuavoRo
             _shopService = shopService;
             _sessionService = sessionService;
             _additionalContent = productAdditionalContent;
+            _productID = productID;
 
             this.ViewDidLoad();
         }

@@ -142,7 +142,7 @@ namespace QuavoRo
                 ProductAdditionalContentLayout.IsVisible = true;
                 foreach (var item in _product.AdditionalContents)
                 {
-                    ProductAdditionalContentLayout.Children.Add(new AdditionalContentViewCell(item));
+                    ProductAdditionalContentLayout.Children.Add(new AdditionalContentViewCell(item, _product.ID));
                 }
             }
             else

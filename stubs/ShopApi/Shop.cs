@@ -395,8 +395,7 @@ namespace QuavoRo.ShopApi
 
         public ProductAdditionalContentDTO AdditionalContent(string productID, string id)
         {
-            var products = string.IsNullOrEmpty(productID) ? Data.Products : new List<ProductRow> { Product(productID) };
-            return products.SelectMany(p => p.AdditionalContents).FirstOrDefault(c => c.ID == id) ?? throw new ApiError(ErrorCode.Generic, "İçerik bulunamadı.");
+            return Product(productID).AdditionalContents.FirstOrDefault(c => c.ID == id) ?? throw new ApiError(ErrorCode.Generic, "İçerik bulunamadı.");
         }
 
         // ---- accounts ----
