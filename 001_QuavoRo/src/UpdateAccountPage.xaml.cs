@@ -297,15 +297,19 @@ namespace QuavoRo
 				});
 		}
 
-		private void HandleDeleteCompleted(object response)
+		private void HandleDeleteCompleted(RestResponse<BaseResponse<Boolean>> response)
 		{
 			Device.BeginInvokeOnMainThread(() =>
 			{
 				_waitingDialog.Hide();
 
-				// Clearing the tokens and customer runs whatever the delete response was, because
-				// the response object is never inspected; the customer is signed out even if the
-				// server call failed.
+				// A failed delete shows the error and keeps the customer signed in.
+				if (response.ResponseStatus != RestResponseStatus.Completed || response.Data == null || response.Data.ErrorCode != 0)
+				{
+					_shopService.ShowErrorMessage(response.Data);
+					return;
+				}
+
 				_userService.SessionToken = string.Empty;
 				_userService.CartToken = string.Empty;
 				_userService.Customer = null;

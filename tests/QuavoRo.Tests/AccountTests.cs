@@ -111,6 +111,14 @@ namespace QuavoRo.Tests
                 Tap("Daha Fazla");
                 Tap("Hesabım");
                 Tap("Hesap Bilgilerimi Güncelle");
+                var customer = app.Shop.Data.Customers.Single(c => c.Email == "ayse@example.com");
+                customer.Email = "ayse.yilmaz@example.com";
+                Tap("Hesabımı Sil");
+                var refused = Tap("Evet");
+                Assert.Contains("page: UpdateAccountPage", refused);
+                Assert.Contains("dialog: Uyarı: ", refused);
+                Tap("Tamam");
+                customer.Email = "ayse@example.com";
                 Assert.Contains("dialog: Onay: Hesabınızı silmek istediğinize emin misiniz?", Tap("Hesabımı Sil"));
                 Tap("Evet");
                 Assert.DoesNotContain(app.Shop.Data.Customers, c => c.Email == "ayse@example.com");
