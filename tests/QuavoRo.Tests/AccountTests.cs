@@ -116,8 +116,7 @@ namespace QuavoRo.Tests
                 Tap("Hesabımı Sil");
                 var refused = Tap("Evet");
                 Assert.Contains("page: UpdateAccountPage", refused);
-                Assert.Contains("dialog: Uyarı: ", refused);
-                Tap("Tamam");
+                Dismiss(refused, "");
                 customer.Email = "ayse@example.com";
                 Assert.Contains("dialog: Onay: Hesabınızı silmek istediğinize emin misiniz?", Tap("Hesabımı Sil"));
                 Tap("Evet");
